@@ -1,0 +1,9 @@
+namespace CustomActionDll.Bootstrapper
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class ValidateProduct
+    {
+    }
+}

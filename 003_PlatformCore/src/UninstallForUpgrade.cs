@@ -1,0 +1,45 @@
+using System;
+using Microsoft.Win32;
+using Obrefen.Installer.Platform.InfoLogging;
+
+namespace PlatformCore
+{
+	public class UninstallForUpgrade : LoggingClass
+	{
+		/// <summary>
+		/// A function to determine if this uninstall is occuring because of an upgrade or not.
+		/// </summary>
+		[Obsolete("Use Obrefen.Installer.Platform.Core.Uninstall.ForUpgrade() going forward")]
+		public static bool UninstallingForUpgrade(bool pvReg86)
+		{
+			ILoggerExtension.Output(logger,"UninstallingForUpgrade", null, 3);		
+			
+			try
+			{
+				// Don't rely on passed in property - instead, attempt to read from current reg setting - if it's there, this IS an upgrade
+				RegistryKey tKey = WrapRegistry.OpenKey(Microsoft.Win32.RegistryHive.LocalMachine, @"SOFTWARE\Obrefen", pvReg86, false);
+
+				if(tKey != null)
+				{
+
+					if(tKey.GetValue("uninstall_for_upgrade", null) != null)
+					{
+						ILoggerExtension.Output(logger,"This uninstallation should be occuring because of an upgrade", null, 3);
+						return true;
+					}
+				}
+			}
+			catch(Exception e)
+			{
+				ILoggerExtension.OutputError(logger,"[UninstallingForUpgrade]exception: " + e.Message, null, 3);
+			}
+
+			return false;
+		}
+
+		public UninstallForUpgrade()
+		{			
+		}
+		
+	}
+}
