@@ -114,21 +114,47 @@ public class CommonVPClientTests
     }
 
     [Fact]
-    public void PrinterInstallTaskFileRaisesUpdateTokenEvent()
+    public void PrinterInstallTaskLeadsToTheCloudPrinterOnTheSpooler()
     {
         string tasks = CloudServiceStandIn.NewFolder();
+        string spooler = Path.Combine(tasks, "spooler.txt");
+        // The spooler stand-in, with the cloud port monitor that the installer adds.
+        File.WriteAllText(spooler, "M\tObrefen Cloud Port Monitor\tWindows x64\tXMPCPortMon.dll\n");
+        Environment.SetEnvironmentVariable("SPOOLER_STATE_FILE", spooler);
         BlockingCollection<string> tokens = new BlockingCollection<string>();
-        using (CloudServiceStandIn cloud = new CloudServiceStandIn())
-        using (TaskDispatcher dispatcher = cloud.NewDispatcher(null, CloudServiceStandIn.NewFolder(), tasks))
+        try
         {
-            dispatcher.UpdateTokenEvent += token => tokens.Add(token);
-            dispatcher.StartAsync();
-            new PrinterInstallTaskCreator(AppDomain.CurrentDomain.BaseDirectory, tasks, new DeviceInstallMetaData { AuthenticationToken = "token-2" }).Create();
+            using (CloudServiceStandIn cloud = new CloudServiceStandIn())
+            using (TaskDispatcher dispatcher = cloud.NewDispatcher(null, CloudServiceStandIn.NewFolder(), tasks))
+            {
+                string token = cloud.SignIn(Email, "Secret-1");
+                // As the tray app answers the event.
+                dispatcher.UpdateTokenEvent += updated =>
+                {
+                    tokens.Add(updated);
+                    dispatcher.RefreshAuthenticationToken(updated);
+                    dispatcher.SchedulePrinterInstallationTask();
+                };
+                dispatcher.StartAsync();
+                new PrinterInstallTaskCreator(AppDomain.CurrentDomain.BaseDirectory, tasks, new DeviceInstallMetaData { AuthenticationToken = token }).Create();
 
-            string raised;
-            Assert.True(tokens.TryTake(out raised, Wait));
-            Assert.Equal("token-2", raised);
-            Assert.Empty(Directory.GetFiles(tasks));
+                string raised;
+                Assert.True(tokens.TryTake(out raised, Wait));
+                Assert.Equal(token, raised);
+                Assert.Empty(Directory.GetFiles(tasks, "*.task"));
+                string state = string.Empty;
+                for (int i = 0; i < 300 && !state.Contains("\nR\t"); i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    state = File.ReadAllText(spooler);
+                }
+                Assert.Contains("P\tXMPC_ObrefenVirtualPrint\tObrefen Cloud Port Monitor\t127.0.0.1,PCL6\n", state);
+                Assert.Contains("R\tObrefen Virtual Print\t\tXMPC_ObrefenVirtualPrint\tObrefen Cloud Driver\t", state);
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("SPOOLER_STATE_FILE", null);
         }
     }
 
