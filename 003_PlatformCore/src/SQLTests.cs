@@ -68,7 +68,7 @@ namespace PlatformCore
                         // The pattern matches 64 word characters in a row or any non-word
                         // character, so a true match rejects the name. For example, "Sales_2"
                         // passes and "Sales-2" fails.
-                        if (Helpers.RegExpMatch(DatabaseName, @"\w{64}|\W") == false)
+                        if (Helpers.RegExpMatch(DatabaseName, @"\w{64}|\W"))
                         {
                             return DialogError("SDE_DATABASE_NAME_SHOULD1", SilentInstall);
                         }
@@ -244,13 +244,12 @@ namespace PlatformCore
         {
             LoggingClass.logger.Output("CommaSep: " + CommaSep);
             LoggingClass.logger.Output("NeededString: " + NeededString);
-            // Splits the SQLMainVersionSupport field, not the CommaSep argument. Only the needed
-            // string is trimmed, so "2008, 2008R2" yields " 2008R2", which will not match
-            // "2008R2".
+            // Splits the SQLMainVersionSupport field, not the CommaSep argument. Each token is
+            // trimmed, so "2008, 2008R2" yields "2008R2".
             string[] SplitString = SQLMainVersionSupport.Split(',');
             foreach (string strVersion in SplitString)
             {
-                if ((strVersion).Equals(NeededString.Trim()))
+                if (strVersion.Trim().Equals(NeededString.Trim()))
                 {
                     LoggingClass.logger.Output(string.Format("Found {0} in {1}", NeededString, CommaSep));
                     return true;

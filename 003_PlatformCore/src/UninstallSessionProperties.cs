@@ -34,7 +34,7 @@ namespace PlatformCore
 				if(UninstallProps == null)
 				{
 					ILoggerExtension.Output(logger,"UninstallProps == null, initialize from registry", null, 3);
-					UninstallProps = DeferredSession.DeSerializeArrayList(Product.ReadValueFromProductRegistry("SESSION",false));
+					UninstallProps = DeferredSession.DeSerializeArrayList(Product.ReadValueFromProductRegistry("ExecuteProps",false));
 					ILoggerExtension.Output(logger, string.Format("Loaded {0} properties ",UninstallProps.Count.ToString()), null, 3);
 				}
 				else

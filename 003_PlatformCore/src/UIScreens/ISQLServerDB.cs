@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Obrefen.Installer.Platform.InfoLogging;
-using I18CSConverter;
 
 namespace PlatformCore.UIScreens
 {
