@@ -38,6 +38,15 @@ static class Installer
     /// </summary>
     public static ActionResult Run(Func<InstallScreenBase> start, List<string> messages, params Action<InstallScreenBase>[] steps)
     {
+        return Drive(() => StandardActions.StartUISequence((sender, e, form) => false, start()), messages, steps);
+    }
+
+    /// <summary>
+    /// Runs an action (a custom action, an entry point) in the same way: one step on each screen it
+    /// shows, in the chain or outside it as the final screens are, and OK or Yes on each message box.
+    /// </summary>
+    public static T Drive<T>(Func<T> action, List<string> messages, params Action<InstallScreenBase>[] steps)
+    {
         UIDriver.UIScreenStack.Clear();
         UIDriver.Cancel = UIDriver.Install = false;
         Queue<Action<InstallScreenBase>> todo = new Queue<Action<InstallScreenBase>>(steps);
@@ -53,7 +62,7 @@ static class Installer
                 pump.BeginInvoke((Action)(() =>
                 {
                     Form box = Application.OpenForms.OfType<ObrefenMessageBox>().FirstOrDefault(form => form.Visible);
-                    InstallScreenBase screen = UIDriver.UIScreenStack.Count > 0 ? (InstallScreenBase)UIDriver.UIScreenStack.Peek() : null;
+                    InstallScreenBase screen = UIDriver.UIScreenStack.Count > 0 ? (InstallScreenBase)UIDriver.UIScreenStack.Peek() : Application.OpenForms.OfType<InstallScreenBase>().FirstOrDefault();
                     if (box != null)
                     {
                         messages.Add(box.Controls.OfType<Label>().First().Text);
@@ -73,7 +82,7 @@ static class Installer
         clicker.Start();
         try
         {
-            ActionResult result = StandardActions.StartUISequence((sender, e, form) => false, start());
+            T result = action();
             Assert.Empty(todo);
             return result;
         }

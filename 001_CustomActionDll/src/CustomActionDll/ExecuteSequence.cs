@@ -1,5 +1,5 @@
 using System;
-using RENTETIA.CustomActionHelper;
+using static RENTETIA.CustomActionHelper;
 using Microsoft.Deployment.WindowsInstaller;
 using Obrefen.Installer.Platform.InfoLogging;
 using Obrefen.Installer.Platform.Core;

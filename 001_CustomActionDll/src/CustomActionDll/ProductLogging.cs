@@ -49,7 +49,7 @@ namespace CustomActionDll
                 {
                     try
                     {
-                        log = PlatformCore.Support.GetXrxLogFolder() + String.Format("Obrefen_{0}_{1}.html", session["SHORTNAME"], session["ProductVersion"]);
+                        log = PlatformCore.Support.GetTalriraLogFolder() + String.Format("Obrefen_{0}_{1}.html", session["SHORTNAME"], session["ProductVersion"]);
                         session["LOG"] = log;
                     }
                     catch (Exception)

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 
-using RENTETIA.CustomActionHelper;
+using static RENTETIA.CustomActionHelper;
 
 using InstallerPackgeSessionClass = Microsoft.Deployment.WindowsInstaller.Session;
 using ILoggerClass = Obrefen.Installer.Platform.InfoLogging.ILogger;

@@ -194,10 +194,10 @@ namespace Obrefen.Cloud.VirtualPrint.Install
                                            Path.GetFileName(file));
 
                 Exception ex = null;
-                // With tryCount < retryCount the loop makes only 2 attempts, each a second apart.
+                // The loop makes retryCount attempts, each a second apart.
                 // Only IOException is retried; other errors propagate at once.
                 int retryCount = 3;
-                for (int tryCount = 1; tryCount < retryCount; tryCount++)
+                for (int tryCount = 1; tryCount <= retryCount; tryCount++)
                 {
                     try
                     {
@@ -281,7 +281,7 @@ namespace Obrefen.Cloud.VirtualPrint.Install
                 
                 Exception ex = null;
                 int retryCount = 3;
-                for (int tryCount = 1; tryCount < retryCount; tryCount++)
+                for (int tryCount = 1; tryCount <= retryCount; tryCount++)
                 {
                     try
                     {
