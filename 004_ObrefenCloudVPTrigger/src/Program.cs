@@ -229,10 +229,6 @@ namespace Obrefen.Cloud.VPTrigger
 			bool isAdmin = false;
 			try
 			{
-				// Current is read before the token check, so a failed directory lookup lands in
-				// the catch and reports non-admin even for a local administrator.
-				UserPrincipal user = UserPrincipal.Current;
-
 				//first check Local Administrator
 				using (WindowsIdentity identity = WindowsIdentity.GetCurrent())
 				{
@@ -243,6 +239,7 @@ namespace Obrefen.Cloud.VPTrigger
 				//check Else
 				if (isAdmin == false)
 				{
+					UserPrincipal user = UserPrincipal.Current;
 					//returns the authorization group of a user, which contains all the authorization groups to which the user belongs.
 					PrincipalSearchResult<Principal> groups = user.GetAuthorizationGroups();
 
