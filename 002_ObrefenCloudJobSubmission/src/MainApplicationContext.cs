@@ -91,6 +91,7 @@ namespace Obrefen.Cloud.JobSubmission
       _taskDispatcher.AuthenticationCompletedEvent += _taskDispatcher_AuthenticationCompletedEvent;
       _taskDispatcher.TaskStatusEvent += _taskDispatcher_TaskStatusEvent;
       _taskDispatcher.UpdateTokenEvent += _taskDispatcher_UpdateTokenEvent;
+      _taskDispatcher.JobReadyEvent += JobReady_Changed;
 
       //create a new instance of the toast notification
       _toastNotification = CreateToastNotification();

@@ -10,6 +10,7 @@ using Obrefen.Cloud.CommonVPClient.Task;
 using Obrefen.Cloud.CommonVPClient.XmlFile;
 using Xunit;
 
+[Collection("Process environment")]
 public class CommonVPClientTests
 {
     private const string Email = "ann.smith@example.com";

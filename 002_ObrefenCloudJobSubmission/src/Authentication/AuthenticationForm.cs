@@ -162,7 +162,7 @@ namespace Obrefen.Cloud.JobSubmission.Authentication
 				Trace.TraceWarning("Authentication error {0}", ex);
             }
         }
-        private async Task GetGenesisToken(GenesisAuthentication authentication)
+        private async System.Threading.Tasks.Task GetGenesisToken(GenesisAuthentication authentication)
         {
             var uiParams = await GenesisAadHelper.GetUiParams(_authenticationResponse);
             _authenticationToken = authentication.FinalStep(uiParams, _authenticationResponse.ServiceUrl);
