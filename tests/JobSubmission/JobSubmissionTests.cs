@@ -170,7 +170,7 @@ public class JobSubmissionTests
             using (TrayApp app = new TrayApp(cloud, cloud.SignIn(Email, "Secret-1")))
             {
                 // The devices are synced at the start, before the cloud goes away.
-                Thread.Sleep(2000);
+                Thread.Sleep(3000);
                 cloud.Dispose();
                 string jobFolder = WriteJob(app.JobFolder, "travel.txt");
                 TrayApp.WaitFor(TrayApp.Balloon);
