@@ -10,8 +10,7 @@ using Xunit;
 
 /// <summary>
 /// The tray app as Program builds it (new MainApplicationContext()), pointed at a cloud stand-in
-/// through the OBREFEN_VP_ settings, on one UI thread with a message loop that all tests share:
-/// Mono's WinForms synchronization context marshals to a single thread per process.
+/// through the OBREFEN_VP_ settings, on one UI thread with a message loop that all tests share.
 /// </summary>
 public sealed class TrayApp : IDisposable
 {
@@ -35,7 +34,20 @@ public sealed class TrayApp : IDisposable
             // As a sign-in in an earlier run (or the launcher) left it.
             LocalUser.SetUserSettings(new VPUserSettings { AuthenticationToken = token });
         }
-        Context = Invoke(() => new MainApplicationContext());
+        Context = Invoke(() =>
+        {
+            // The dispatcher raises its events through the context it is made under.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            SynchronizationContext.SetSynchronizationContext(new UiContext());
+            try
+            {
+                return new MainApplicationContext();
+            }
+            finally
+            {
+                WindowsFormsSynchronizationContext.AutoInstall = true;
+            }
+        });
         TrayIcon = (NotifyIcon)Field("_trayIcon");
         _exitHandler = (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), Context, (MethodInfo)Member("Application_ApplicationExit"));
     }
@@ -149,6 +161,23 @@ public sealed class TrayApp : IDisposable
         foreach (string key in Keys)
         {
             Environment.SetEnvironmentVariable("OBREFEN_VP_" + key, null);
+        }
+    }
+
+    /// <summary>
+    /// Marshals to the UI thread as WinForms' own context does. Mono's marshals to the thread that
+    /// made the first control of the process, which may be another test's.
+    /// </summary>
+    private sealed class UiContext : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback call, object state)
+        {
+            Ui.BeginInvoke(call, new[] { state });
+        }
+
+        public override void Send(SendOrPostCallback call, object state)
+        {
+            Ui.Invoke(call, new[] { state });
         }
     }
 
