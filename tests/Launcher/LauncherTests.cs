@@ -10,7 +10,7 @@ using Xunit;
 /// The launcher run as its users start it: VPTrigger.exe under Mono from a folder that holds what the
 /// case needs, with the tray app registered (or not) in the registry and the user folder in a temp folder.
 /// </summary>
-[Collection("Process-wide state")]
+[Collection("Process environment")]
 public class LauncherTests : IDisposable
 {
     private const string ProductKey = @"SOFTWARE\WOW6432Node\Obrefen\{574537D1-BEA4-4A46-94CA-1EFB8BCBFA4F}";
