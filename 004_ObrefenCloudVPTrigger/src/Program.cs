@@ -115,7 +115,7 @@ namespace Obrefen.Cloud.VPTrigger
 
 			if (!string.IsNullOrEmpty(location))
 			{
-				applocation = Path.Combine(location,"JobSubmission\\JobSubmission.exe");
+				applocation = Path.Combine(location, "JobSubmission", "JobSubmission.exe");
 			}
 
 			return applocation;

@@ -152,17 +152,18 @@ public class LauncherTests : IDisposable
     /// </summary>
     private static string Started(string exe)
     {
-        string record = Path.ChangeExtension(exe, ".started");
+        string record = Path.Combine(Path.GetDirectoryName(exe), "started.txt");
         return File.Exists(record) ? File.ReadAllText(record) : null;
     }
 
     /// <summary>
-    /// An exe with the given version that records its arguments beside itself, in place of the tray app or the installer.
+    /// An exe with the given version that records its arguments in its application folder (where the runtime
+    /// finds its assemblies), in place of the tray app or the installer.
     /// </summary>
     private static void WriteRecorder(string exe, string version)
     {
         string source = "[assembly: System.Reflection.AssemblyFileVersion(\"" + version + "\")] class Recorder { static void Main(string[] args) {"
-            + " System.IO.File.WriteAllText(System.IO.Path.ChangeExtension(typeof(Recorder).Assembly.Location, \".started\"), string.Join(\" \", args)); } }";
+            + " System.IO.File.WriteAllText(System.AppDomain.CurrentDomain.BaseDirectory + \"started.txt\", string.Join(\" \", args)); } }";
         CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters { OutputAssembly = exe, GenerateExecutable = true }, source);
         Assert.Empty(results.Errors);
     }
