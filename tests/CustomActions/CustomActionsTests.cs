@@ -20,9 +20,10 @@ using Session = Microsoft.Deployment.WindowsInstaller.Session;
 /// The custom actions as msiexec calls them, on a machine of stand-ins kept in a temporary folder:
 /// the service states (SCM_STATE_DIR, with the spooler running), the spooler's file
 /// (SPOOLER_STATE_FILE), the install folder with the port monitor, and the current folder, which
-/// stands in for the system folder that Mono leaves empty. The assembly's tests run one at a time
-/// (tests/PlatformCore/Installer.cs), so the process-wide settings are the test's own.
+/// stands in for the system folder that Mono leaves empty. Tests that set the process's environment
+/// share one collection.
 /// </summary>
+[Collection("Process environment")]
 public class CustomActionsTests : IDisposable
 {
     private const string UpgradeCode = "{574537D1-BEA4-4A46-94CA-1EFB8BCBFA4F}";
