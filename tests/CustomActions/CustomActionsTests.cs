@@ -56,6 +56,7 @@ public class CustomActionsTests : IDisposable
 
     public void Dispose()
     {
+        NewProcess();
         Logging.SetDefaultLogger(logger);
         Environment.CurrentDirectory = currentDirectory;
         Environment.SetEnvironmentVariable("SCM_STATE_DIR", null);
@@ -125,8 +126,19 @@ public class CustomActionsTests : IDisposable
     {
         Session session = Session();
         Type shown = null;
-
-        Assert.Equal(ActionResult.Success, Installer.Drive(() => Call(action, session), messages, screen => { shown = screen.GetType(); Installer.Next(screen); }));
+        using (System.Windows.Forms.Timer finish = new System.Windows.Forms.Timer { Interval = 200, Enabled = true })
+        {
+            finish.Tick += (sender, e) =>
+            {
+                FinalScreen screen = System.Windows.Forms.Application.OpenForms.OfType<FinalScreen>().FirstOrDefault(form => form.Visible);
+                if (screen != null)
+                {
+                    shown = screen.GetType();
+                    Installer.Next(screen);
+                }
+            };
+            Assert.Equal(ActionResult.Success, Call(action, session));
+        }
         Assert.Equal(finalScreen, shown);
         session["SILENT_INSTALL"] = "True";
         Assert.Equal(ActionResult.Success, Installer.Drive(() => Call(action, session), messages));

@@ -19,6 +19,15 @@ using Xunit;
 static class Installer
 {
     /// <summary>
+    /// Mono hands Application.Exit's quit message to the thread that made the process's first control,
+    /// and the tray app's tests end the app on their own UI thread: that thread is made first.
+    /// </summary>
+    static Installer()
+    {
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TrayApp).TypeHandle);
+    }
+
+    /// <summary>
     /// A new English session with these NAME=VALUE properties; the string table is loaded in
     /// English first, as it is once per process.
     /// </summary>
@@ -42,8 +51,8 @@ static class Installer
     }
 
     /// <summary>
-    /// Runs an action (a custom action, an entry point) in the same way: one step on each screen it
-    /// shows, in the chain or outside it as the final screens are, and OK or Yes on each message box.
+    /// Runs an action (a custom action, an entry point) in the same way: one step on each screen of
+    /// the chain it shows, and OK or Yes on each message box.
     /// </summary>
     public static T Drive<T>(Func<T> action, List<string> messages, params Action<InstallScreenBase>[] steps)
     {
@@ -62,7 +71,7 @@ static class Installer
                 pump.BeginInvoke((Action)(() =>
                 {
                     Form box = Application.OpenForms.OfType<ObrefenMessageBox>().FirstOrDefault(form => form.Visible);
-                    InstallScreenBase screen = UIDriver.UIScreenStack.Count > 0 ? (InstallScreenBase)UIDriver.UIScreenStack.Peek() : Application.OpenForms.OfType<InstallScreenBase>().FirstOrDefault();
+                    InstallScreenBase screen = UIDriver.UIScreenStack.Count > 0 ? (InstallScreenBase)UIDriver.UIScreenStack.Peek() : null;
                     if (box != null)
                     {
                         messages.Add(box.Controls.OfType<Label>().First().Text);
