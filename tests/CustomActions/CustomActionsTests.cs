@@ -165,6 +165,7 @@ public class CustomActionsTests : IDisposable
         Assert.Equal("Obrefen Workplace Cloud Client", session["ProductName"]);
         Assert.Equal(ActionResult.Success, CustomActions.PreExecuteAction(session));
         Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), "_Icon.ico")));
+        File.Delete(Path.Combine(Path.GetTempPath(), "_Icon.ico"));
         Assert.Equal(ActionResult.Success, CustomActions.InstallOtherProducts(session));
         Assert.Equal(ActionResult.Success, CustomActions.UninstallForUpgrade(session));
     }
