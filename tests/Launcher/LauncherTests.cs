@@ -79,8 +79,10 @@ public class LauncherTests : IDisposable
         using (Process launcher = StartLauncher())
         {
             // The user finds the launcher's error box (its text is read on the screenshot in the README's run) and presses Enter.
-            string window = Xdotool("search --sync --name \"^Virtual Printer$\"").Split('\n')[0];
-            Xdotool("windowfocus --sync " + window + " key Return");
+            // The box may be found before it can take the focus: Enter is pressed until the launcher ends.
+            string window = Xdotool("search --sync --onlyvisible --name \"^Virtual Printer$\"").Split('\n')[0];
+            for (int tries = 0; tries < 30 && !launcher.HasExited; tries++)
+                Xdotool("windowfocus --sync " + window + " key Return sleep 1");
 
             Assert.True(launcher.WaitForExit(30000));
         }
