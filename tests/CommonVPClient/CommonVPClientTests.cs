@@ -194,7 +194,7 @@ public class CommonVPClientTests
     /// <summary>
     /// A job as the port monitor leaves it: the document in the job's folder, then the ready file.
     /// </summary>
-    private static string WriteJob(string jobs, string documentName)
+    internal static string WriteJob(string jobs, string documentName)
     {
         string jobFolder = Directory.CreateDirectory(Path.Combine(jobs, Guid.NewGuid().ToString("N"))).FullName;
         File.WriteAllText(Path.Combine(jobFolder, documentName), "%PDF");

@@ -140,7 +140,7 @@ public class JobSubmissionTests
         using (CloudServiceStandIn cloud = new CloudServiceStandIn())
         using (TrayApp app = new TrayApp(cloud, cloud.SignIn(Email, "Secret-1")))
         {
-            string jobFolder = WriteJob(app.JobFolder, "report.pdf");
+            string jobFolder = CommonVPClientTests.WriteJob(app.JobFolder, "report.pdf");
 
             Assert.Equal("report.pdf" + Environment.NewLine + "Submission status: Completed", TrayApp.WaitFor(TrayApp.Balloon));
             Assert.Single(Directory.GetFiles(cloud.JobsFolder, "report.pdf", SearchOption.AllDirectories));
@@ -148,7 +148,7 @@ public class JobSubmissionTests
 
             TrayApp.CloseBalloons();
             cloud.Dispose();
-            jobFolder = WriteJob(app.JobFolder, "minutes.txt");
+            jobFolder = CommonVPClientTests.WriteJob(app.JobFolder, "minutes.txt");
 
             Assert.Contains("Unable to send the document to 127.0.0.1.", TrayApp.WaitFor(() => TrayApp.Balloon() != null && TrayApp.Balloon().StartsWith("minutes.txt") ? TrayApp.Balloon() : null));
             Assert.True(Directory.Exists(jobFolder));
@@ -172,7 +172,7 @@ public class JobSubmissionTests
                 // The devices are synced at the start, before the cloud goes away.
                 Thread.Sleep(3000);
                 cloud.Dispose();
-                string jobFolder = WriteJob(app.JobFolder, "travel.txt");
+                string jobFolder = CommonVPClientTests.WriteJob(app.JobFolder, "travel.txt");
                 TrayApp.WaitFor(TrayApp.Balloon);
 
                 TrayApp.Invoke(() => typeof(NotifyIcon).GetMethod("OnBalloonTipClicked", BindingFlags.Instance | BindingFlags.NonPublic)
@@ -230,7 +230,7 @@ public class JobSubmissionTests
         using (TrayApp app = new TrayApp(cloud, cloud.SignIn(Email, "Secret-1")))
         {
             MethodInfo doubleClick = (MethodInfo)app.Member("_trayIcon_DoubleClick");
-            WriteJob(app.JobFolder, "report.pdf");
+            CommonVPClientTests.WriteJob(app.JobFolder, "report.pdf");
             string shown = TrayApp.WaitFor(TrayApp.Balloon);
             TrayApp.CloseBalloons();
 
@@ -239,7 +239,7 @@ public class JobSubmissionTests
 
             TrayApp.CloseBalloons();
             cloud.Dispose();
-            WriteJob(app.JobFolder, "minutes.txt");
+            CommonVPClientTests.WriteJob(app.JobFolder, "minutes.txt");
             TrayApp.WaitFor(TrayApp.Balloon);
             TrayApp.CloseBalloons();
             TrayApp.Invoke(() => doubleClick.Invoke(app.Context, new object[] { app.TrayIcon, EventArgs.Empty }));
@@ -334,7 +334,7 @@ public class JobSubmissionTests
     [Fact]
     public void DirectPrintToAnUnreachableDeviceFailsAndKeepsTheJob()
     {
-        string jobFolder = WriteJob(CloudServiceStandIn.NewFolder(), "travel.txt");
+        string jobFolder = CommonVPClientTests.WriteJob(CloudServiceStandIn.NewFolder(), "travel.txt");
         PrintingTask task = new PrintingTask();
         // A port that nothing listens on.
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -405,16 +405,5 @@ public class JobSubmissionTests
         // The first line says that it listens.
         device.StandardOutput.ReadLine();
         return device;
-    }
-
-    /// <summary>
-    /// A job as the port monitor leaves it: the document in the job's folder, then the ready file.
-    /// </summary>
-    private static string WriteJob(string jobs, string documentName)
-    {
-        string jobFolder = Directory.CreateDirectory(Path.Combine(jobs, Guid.NewGuid().ToString("N"))).FullName;
-        File.WriteAllText(Path.Combine(jobFolder, documentName), "%PDF");
-        File.WriteAllText(jobFolder + ".ready", string.Empty);
-        return jobFolder;
     }
 }

@@ -340,17 +340,16 @@ namespace Obrefen.Cloud.CommonVPClient.Task
             }
             string printerName = Strings.SDE_OBREFEN_VP_NAME;
             string portName = "XMPC_" + printerName.Replace(" ", string.Empty);
-            int code = WinSpool.SendToMonitor(PortMonitorName, "AddPort", portName);
-            if (code == 0 || code == WinSpool.ERROR_ALREADY_EXISTS)
+            int code = VirtualPrint.Install.WinSpool.AddPort(portName, PortMonitorName);
+            if (code == 0 || code == PrinterSpool.ERROR_ALREADY_EXISTS)
             {
-                code = WinSpool.SendToMonitor(PortMonitorName, "ConfigureCloudPort",
-                    string.Format("{0}:{1},{2}", portName, new Uri(_param.CloudServiceUrl).Host, _driver["Pdl"]));
+                code = VirtualPrint.Install.WinSpool.ConfigureCloudPort(portName, PortMonitorName, new Uri(_param.CloudServiceUrl).Host, (string)_driver["Pdl"]);
             }
             if (code == 0)
             {
-                code = WinSpool.AddPrinter(printerName, portName, (string)_driver["DriverName"]);
+                code = PrinterSpool.AddPrinter(printerName, portName, (string)_driver["DriverName"]);
             }
-            if (code == 0 || code == WinSpool.ERROR_PRINTER_ALREADY_EXISTS)
+            if (code == 0 || code == PrinterSpool.ERROR_PRINTER_ALREADY_EXISTS)
             {
                 Trace.TraceInformation("TaskDispatcher: printer {0} installed on {1}", printerName, portName);
             }
