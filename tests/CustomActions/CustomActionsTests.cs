@@ -107,11 +107,18 @@ public class CustomActionsTests : IDisposable
         Session session = Session("UpgradeCode=" + UpgradeCode, "UPGRADEINSTALL=True", "OVERRIDE_INSTALLDIR=False", "INSTALLDIR=/opt/other/");
         PlatformCore.Product.WriteValueToProductRegistry("INSTALLDIR", installDir);
         List<Type> shown = new List<Type>();
+        string licence = null;
         Action<InstallScreenBase> next = screen => { shown.Add(screen.GetType()); Installer.Next(screen); };
 
         Assert.Equal(ActionResult.Success, Installer.Drive(() => CustomActions.LaunchUI(session), messages,
-            next, screen => { Installer.Find<System.Windows.Forms.RadioButton>(screen).Checked = true; next(screen); }, next));
+            next, screen =>
+            {
+                licence = Installer.Find<System.Windows.Forms.RichTextBox>(screen).Text;
+                Installer.Find<System.Windows.Forms.RadioButton>(screen).Checked = true;
+                next(screen);
+            }, next));
         Assert.Equal(new[] { typeof(IInstallWelcome), typeof(IEula), typeof(IReadyToInstall) }, shown);
+        Assert.Contains("licence agreement", licence);
         Assert.Equal(installDir, session["INSTALLDIR"]);
         Assert.Equal(ActionResult.UserExit, Installer.Drive(() => CustomActions.LaunchUI(session), messages, Installer.Cancel));
         session["SILENT_INSTALL"] = "True";
