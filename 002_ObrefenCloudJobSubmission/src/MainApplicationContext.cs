@@ -347,7 +347,8 @@ namespace Obrefen.Cloud.JobSubmission
 
     private void _aboutMenuItem_Click(object sender, EventArgs e)
     {
-      new About().ShowDialog();
+      using (About about = new About())
+        about.ShowDialog();
     }
 
     private void _closeMenuItem_Click(object sender, EventArgs e)

@@ -21,9 +21,11 @@ namespace PlatformCore
 			{
 				// The app pool is addressed through the IIS metabase path, so the pool name must
 				// match exactly.
-				DirectoryEntry obj = new DirectoryEntry("IIS://localhost/W3SVC/AppPools/" + appPoolName);
-				obj.Properties["Enable32BitAppOnWin64"].Value = enabled;
-				obj.CommitChanges();
+				using (DirectoryEntry obj = new DirectoryEntry("IIS://localhost/W3SVC/AppPools/" + appPoolName))
+				{
+					obj.Properties["Enable32BitAppOnWin64"].Value = enabled;
+					obj.CommitChanges();
+				}
 			}
 			catch(Exception ex)
 			{

@@ -51,6 +51,7 @@ namespace PlatformCore
 					{
 						logger.Output("key not found: " + keyName);
 					}
+					rKey.Close();
 				}
 			}
 			catch(Exception ex)

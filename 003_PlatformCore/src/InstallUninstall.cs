@@ -20,6 +20,7 @@ namespace PlatformCore
 				// A missing key gives a null reference here, which is caught and leaves an empty
 				// string.
 				DisplayVersion = Convert.ToString(cosKey.GetValue("DisplayVersion", string.Empty));
+				cosKey.Close();
 			}
 			catch(Exception) {}
 			return DisplayVersion;
@@ -53,6 +54,7 @@ namespace PlatformCore
 			{
 				RegistryKey cosKey = GetUninstallRegKey( pvUpgradeCode , pvReg64 );
 				DisplayVersion = Convert.ToString(cosKey.GetValue("DisplayVersion", String.Empty));
+				cosKey.Close();
 			}
 			catch(Exception) {}
 			return DisplayVersion;
@@ -93,12 +95,14 @@ namespace PlatformCore
 			// An UpgradeCodes key with no values means no related product is registered.
 			if (upgradeCodeReg.ValueCount == 0)
 			{
+				upgradeCodeReg.Close();
 				return retString;
 			}
 			else
 			{
 				//first upgradecode regset element is the product code reg key name
 				retString = Helpers.UnStripGUID(Helpers.GUIDtoGUID(upgradeCodeReg.GetValueNames()[0]));
+				upgradeCodeReg.Close();
 			}
 			return retString;
 		}

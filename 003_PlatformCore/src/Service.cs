@@ -205,12 +205,12 @@ namespace PlatformCore
             catch (Exception e)
             {
                 // A missing service or a failure while retrying ends here and follows the same
-                // throw-or-return-false rule.
+                // throw-or-return-false rule; the thrown exception keeps the cause as its inner one.
                 LoggingClass.logger.OutputWarning("StartService[Exception]:" + e.Message);
                 if (throwExceptionOnFailure)
                 {
                     LoggingClass.logger.OutputError("StartService[User-Exception]");
-                    throw new Exception("StartService:Service Start Exception");
+                    throw new Exception("StartService:Service Start Exception", e);
                 }
                 LoggingClass.logger.Output("StartService[false-6]");
                 return false;

@@ -27,11 +27,13 @@ namespace PlatformCore
 		{
 			logger.Output("[AreAny3rdPartyAppsInstalled]");
 			Boolean lResult = false;
-			if (GetThirdPartyKey(false) == null)
+			RegistryKey lRootKey = GetThirdPartyKey(false);
+			if (lRootKey == null)
 			{
 				logger.Output("No  third party apps found in registry");
 				return lResult;
 			}
+			lRootKey.Close();
 
 			// Keeps looping after the first hit so every installed app gets logged.
 			foreach (InstalledApps lAppName in (InstalledApps[]) Enum.GetValues(typeof(InstalledApps)))
@@ -66,9 +68,11 @@ namespace PlatformCore
 					if (lSubKeys[x].ToLower() == pvAppKeyName.ToString().ToLower())
 					{
 						logger.Output("Bingo");
+						lkey.Close();
 						return true;
 					}
 				}
+				lkey.Close();
 			}
 			catch (Exception ex)
 			{
@@ -93,6 +97,7 @@ namespace PlatformCore
 				// machine with other regional settings may not parse.
 				lXPAKey.SetValue("InstallDate", DateTime.Now.ToString());
 				lXPAKey.SetValue("Version", pvAppVersion);
+				lXPAKey.Close();
 
 				logger.Output("Successfully added in the first 2 value keys");
 			}
@@ -115,6 +120,7 @@ namespace PlatformCore
 				// Despite the parameter name, this writes a value, not a subkey, under the app
 				// key.
 				lXPAKey.SetValue(pvSubKeyName, pvValue);
+				lXPAKey.Close();
 				logger.Output("Successfully added in subkey: " + pvSubKeyName + " with the value: " + pvValue);
 			}
 		}
@@ -152,7 +158,8 @@ namespace PlatformCore
 						// Reached only when the app subkey was the last thing under 3rdParty.
 						// DeleteSubKey without the flag throws if the key is already gone, which
 						// lands in the catch below.
-						lKey.OpenSubKey(@"SOFTWARE\Obrefen", true).DeleteSubKey("3rdParty");
+						using (RegistryKey lObrefenKey = lKey.OpenSubKey(@"SOFTWARE\Obrefen", true))
+							lObrefenKey.DeleteSubKey("3rdParty");
 						logger.Output("Successfully deleted subkey 3rdParty");
 					}
 				}
@@ -199,7 +206,8 @@ namespace PlatformCore
 				{
 					// Returns null when the value name is missing. A missing app key makes
 					// OpenSubKey return null, which ends up in the catch.
-					return lKey.OpenSubKey(RootThirdPartyKey + "\\" + pvInstalledApp).GetValue(pvValueKeyName);
+					using (RegistryKey lAppKey = lKey.OpenSubKey(RootThirdPartyKey + "\\" + pvInstalledApp))
+						return lAppKey.GetValue(pvValueKeyName);
 								
 				}
 			}

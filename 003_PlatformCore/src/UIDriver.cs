@@ -216,9 +216,9 @@ namespace PlatformCore
 		}
 
 		/// <summary>
-		/// CanClose has to be set before Close. After Dispose the static reference still points at
-		/// the disposed window, so the other handlers must not be called until a new dialog is
-		/// launched.
+		/// CanClose has to be set before Close. After Dispose the static reference is cleared, so
+		/// the message boxes show without the window and the other handlers must not be called
+		/// until a new dialog is launched.
 		/// </summary>
 		private static int EndProgressDialog(string arg)
 		{
@@ -226,6 +226,7 @@ namespace PlatformCore
 			PlatformCore.UIDriver.InstallProgressDialog.Hide();
 			PlatformCore.UIDriver.InstallProgressDialog.Close();
 			PlatformCore.UIDriver.InstallProgressDialog.Dispose();
+			PlatformCore.UIDriver.InstallProgressDialog = null;
 			return 0;
 		}
 
@@ -263,6 +264,7 @@ namespace PlatformCore
                 tMB.ShowIcon = false;
                 tMB.ShowInTaskbar = false;
                 tMB.ShowDialog(PlatformCore.UIDriver.InstallProgressDialog);
+                tMB.Dispose();
                 PlatformCore.UIDriver.InstallProgressDialog.TopMost = true;
                 PlatformCore.UIDriver.InstallProgressDialog.Show();
             }
@@ -278,6 +280,7 @@ namespace PlatformCore
                 tMB.ShowIcon = false;
                 tMB.ShowInTaskbar = false;
                 tMB.ShowDialog();
+                tMB.Dispose();
             }
             return 0;
         }
@@ -302,6 +305,7 @@ namespace PlatformCore
                 tMB.ShowIcon = false;
                 tMB.ShowInTaskbar = false;
                 tMB.ShowDialog(PlatformCore.UIDriver.InstallProgressDialog);
+                tMB.Dispose();
                 PlatformCore.UIDriver.InstallProgressDialog.TopMost = true;
                 PlatformCore.UIDriver.InstallProgressDialog.Show();
             }
@@ -317,6 +321,7 @@ namespace PlatformCore
                 tMB.ShowIcon = false;
                 tMB.ShowInTaskbar = false;
                 tMB.ShowDialog();
+                tMB.Dispose();
             }
             return 0;
         }
@@ -341,6 +346,7 @@ namespace PlatformCore
                 tMB.ShowIcon = false;
                 tMB.ShowInTaskbar = false;
                 tMB.ShowDialog(PlatformCore.UIDriver.InstallProgressDialog);
+                tMB.Dispose();
                 PlatformCore.UIDriver.InstallProgressDialog.TopMost = true;
                 PlatformCore.UIDriver.InstallProgressDialog.Show();
             }
@@ -356,6 +362,7 @@ namespace PlatformCore
                 tMB.ShowIcon = false;
                 tMB.ShowInTaskbar = false;
                 tMB.ShowDialog();
+                tMB.Dispose();
             }
             return 0;
         }
@@ -438,6 +445,7 @@ namespace PlatformCore
 					tScreen = new ExitSuccess();
 
 				tScreen.ShowDialog();
+				tScreen.Dispose();
 			}
 			catch (Exception ex)
 			{

@@ -25,8 +25,10 @@ namespace PlatformCore
 					if(tKey.GetValue("uninstall_for_upgrade", null) != null)
 					{
 						ILoggerExtension.Output(logger,"This uninstallation should be occuring because of an upgrade", null, 3);
+						tKey.Close();
 						return true;
 					}
+					tKey.Close();
 				}
 			}
 			catch(Exception e)

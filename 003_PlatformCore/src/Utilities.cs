@@ -36,8 +36,7 @@ namespace PlatformCore
 
 		/// <summary>
 		/// Writes the embedded resource next to the loading assembly, overwriting any file of that
-		/// name. The path is returned even if the write failed, for example when no resource
-		/// matched.
+		/// name. A failed write, for example when no resource matched, is logged and thrown.
 		/// </summary>
 		public static string ExtractAssembly(string PVAssembly, Assembly LocalObj)
 		{
@@ -55,19 +54,23 @@ namespace PlatformCore
 			ILoggerExtension.Output(logger,"Stream Out Assembly to >" + tFilePath, null, 3);
 			try
 			{
-				FileStream wStream = new FileStream(tFilePath, FileMode.Create);
-			
-				byte[] data = new byte[rStream.Length];
-				// A single Read call is assumed to fill the whole buffer. Resources larger than
-				// int range cannot be handled.
-				rStream.Read(data, 0, (int)rStream.Length);
-			
-				wStream.Write(data, 0, (int)rStream.Length);
-				wStream.Flush();
-				wStream.Close();
+				using (rStream)
+				using (FileStream wStream = new FileStream(tFilePath, FileMode.Create))
+				{
+					byte[] data = new byte[rStream.Length];
+					// A single Read call is assumed to fill the whole buffer. Resources larger than
+					// int range cannot be handled.
+					rStream.Read(data, 0, (int)rStream.Length);
+				
+					wStream.Write(data, 0, (int)rStream.Length);
+					wStream.Flush();
+					wStream.Close();
+				}
 			}
-			catch 
-			{				 
+			catch (Exception ex)
+			{
+				ILoggerExtension.OutputError(logger, "[ExtractAssembly]exception: " + ex.Message, null, 3);
+				throw;
 			}
 			return tFilePath;
 		}

@@ -75,6 +75,7 @@ namespace PlatformCore
 				// A string argument is stored as a REG_SZ value, replacing any value of the same
 				// name.
 				rk.SetValue(pvValueKeyName, pvKeyValue);
+				rk.Close();
 				hklm.Flush();
 			}
 			// Unlike the other operations there is no catch here, so registry errors reach the
@@ -107,6 +108,7 @@ namespace PlatformCore
 
 					int valueCount = rk.GetValueNames().Length;
 					int subKeyCount = rk.GetSubKeyNames().Length;
+					rk.Close();
 
 					// The key is removed only when it is left with no values and no subkeys, so
 					// shared keys survive.
@@ -135,7 +137,8 @@ namespace PlatformCore
 					if (!ContainsValueKey(regHive, pvRegPath, pvReg86))
 					{
 						logger.Output("No Value Keys, delete the Sub Key.");
-						hklm.DeleteSubKey(pvRegPath);
+						// Subkeys without values go with it.
+						hklm.DeleteSubKeyTree(pvRegPath);
 					}
 					else
 					{
@@ -155,10 +158,8 @@ namespace PlatformCore
 		{
 			try
 			{
-				using (RegistryKey hklm = RegistryKey.OpenBaseKey(regHive, pvReg86 ? RegistryView.Registry32 : RegistryView.Registry64))
+				using (RegistryKey hklm = RegistryKey.OpenBaseKey(regHive, pvReg86 ? RegistryView.Registry32 : RegistryView.Registry64), rk = hklm.OpenSubKey(pvRegPath, false))
 				{
-					RegistryKey rk = hklm.OpenSubKey(pvRegPath, true);
-
 					int valueCount = rk.GetValueNames().Length;
 					int subKeyCount = rk.GetSubKeyNames().Length;
 

@@ -27,10 +27,10 @@ namespace Obrefen.Cloud.VPTrigger
 				string strParam = null;
 				for (int i = 0; i < args.Length; i++)
 				{
-					// Each argument gets a trailing space and no quoting, so an argument
-					// containing spaces is split when passed on; with no arguments strParam stays
-					// null and no Arguments are set.
-					strParam += args[i] + " ";
+					// Each argument gets a trailing space, and one containing spaces is quoted so
+					// it is passed on whole; with no arguments strParam stays null and no Arguments
+					// are set.
+					strParam += (args[i].Contains(" ") ? "\"" + args[i] + "\"" : args[i]) + " ";
 				}
 				// Read before any launch, so a missing DeviceData.json and xmpc.json throws here
 				// and only the message box is shown.
@@ -152,7 +152,7 @@ namespace Obrefen.Cloud.VPTrigger
 			{
 				FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(filePath);
 				if(versionInfo != null )
-					version = new Version(versionInfo.ProductVersion);
+					Version.TryParse(versionInfo.ProductVersion, out version);
 			}
 
 			return version;

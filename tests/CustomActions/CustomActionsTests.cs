@@ -208,7 +208,7 @@ public class CustomActionsTests : IDisposable
         Assert.Equal("Running", File.ReadAllText(Path.Combine(folder, "scm", "Spooler")));
         Assert.Equal("monitor", File.ReadAllText("XMPCPortMon.dll"));
         Assert.Contains("M\tObrefen Cloud Port Monitor\t", Spooler());
-        Assert.Equal(installDir + "JobSubmission/JobSubmission.exe", Registry.LocalMachine.OpenSubKey(RunKey).GetValue("XMPCJobMonitor"));
+        Assert.Equal("\"" + installDir + "JobSubmission/JobSubmission.exe\"", Registry.LocalMachine.OpenSubKey(RunKey).GetValue("XMPCJobMonitor"));
         Assert.Equal("{\"AccountId\": \"A12\"}", File.ReadAllText(JsonFile));
 
         Assert.Equal(ActionResult.Success, CustomActions.InstallExecuteSeq(new Session(Installer.Session("LOG=" + log, data.Replace("A12", "B34")), InstallRunMode.Maintenance)));

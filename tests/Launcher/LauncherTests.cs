@@ -106,6 +106,12 @@ public class LauncherTests : IDisposable
 
         Assert.Equal(string.Empty, Started(Path.Combine(_launcherFolder, "ObrefenMobilityServiceClient.exe")));
         Assert.Null(Started(Path.Combine(_installFolder, "JobSubmission", "JobSubmission.exe")));
+
+        // An installed app without a product version counts as older.
+        File.Delete(Path.Combine(_launcherFolder, "started.txt"));
+        File.WriteAllText(Path.Combine(_installFolder, "JobSubmission", "JobSubmission.exe"), "no version resource");
+        Assert.Equal(0, RunLauncher().ExitCode);
+        Assert.Equal(string.Empty, Started(Path.Combine(_launcherFolder, "ObrefenMobilityServiceClient.exe")));
     }
 
     public void Dispose()

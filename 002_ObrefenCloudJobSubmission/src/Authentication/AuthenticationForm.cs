@@ -24,6 +24,7 @@ namespace Obrefen.Cloud.JobSubmission.Authentication
         private readonly Guid _applicationId;
         private string _authenticationToken;
         private System.ComponentModel.IContainer components;
+        private ErrorProvider errorProvider;
         private Button btnSubmit;
         private Button btnCancel;
         private Label faultlabel;
@@ -86,6 +87,7 @@ namespace Obrefen.Cloud.JobSubmission.Authentication
         {
             // Hides any error from the previous submit.
             faultlabel.Visible = false;
+            errorProvider.Clear();
             // Input is copied into the response before validation, so the checks and
             // GetStepDictionary see the text currently on screen.
             FillAuthenticationResponse();
@@ -319,7 +321,7 @@ namespace Obrefen.Cloud.JobSubmission.Authentication
 
             foreach (string controlName in controlNames)
             {
-                gbLogin.Controls.RemoveByKey(controlName);
+                gbLogin.Controls[controlName].Dispose();
             }
 
             faultlabel.Visible = false;
@@ -437,7 +439,6 @@ namespace Obrefen.Cloud.JobSubmission.Authentication
 
         private ErrorProvider createErrorProvider(TextBox textBox, string errorMessage)
         {
-            ErrorProvider errorProvider = new ErrorProvider();
             errorProvider.SetIconAlignment(textBox, ErrorIconAlignment.MiddleRight);
             errorProvider.SetIconPadding(textBox, 2);
             errorProvider.BlinkStyle = ErrorBlinkStyle.NeverBlink;
@@ -498,7 +499,9 @@ namespace Obrefen.Cloud.JobSubmission.Authentication
 
         private void InitializeComponent()
         {
+            this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(AuthenticationForm));
+            this.errorProvider = new ErrorProvider(this.components);
             this.btnSubmit = new Button();
             this.btnCancel = new Button();
             this.faultlabel = new Label();

@@ -492,6 +492,7 @@ namespace RENTETIA
             }
             catch (Exception)
             {
+                actionResult = ActionResult.Failure;
             }
             return actionResult;
         }

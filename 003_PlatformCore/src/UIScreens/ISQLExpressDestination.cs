@@ -136,7 +136,7 @@ namespace PlatformCore.UIScreens
 			// Trailing separators are trimmed and exactly one is added, so "C:\Data" and
 			// "C:\Data\\" both become "C:\Data\". The dialog result is not checked, so closing
 			// without choosing stores the preset default.
-			this.lbInstallDir.Text = folderBrowserDialog1.SelectedPath.TrimEnd(new char[]{System.IO.Path.DirectorySeparatorChar}) + System.IO.Path.DirectorySeparatorChar;
+			this.Invoke((MethodInvoker)(() => this.lbInstallDir.Text = folderBrowserDialog1.SelectedPath.TrimEnd(new char[]{System.IO.Path.DirectorySeparatorChar}) + System.IO.Path.DirectorySeparatorChar));
 			Session.SetSessionProperty("SQL_EXP_DESTINATION", folderBrowserDialog1.SelectedPath.TrimEnd(new char[]{System.IO.Path.DirectorySeparatorChar}) + System.IO.Path.DirectorySeparatorChar);
 		}
 

@@ -27,7 +27,8 @@ namespace PlatformCore.UIScreens.Controls
 			base.OnPaint(e);
 			// Covers whatever the base Label drew, so only the DrawText output below remains
 			// visible.
-			e.Graphics.FillRectangle(new System.Drawing.SolidBrush(BackColor), ClientRectangle);
+			using (System.Drawing.SolidBrush tBrush = new System.Drawing.SolidBrush(BackColor))
+				e.Graphics.FillRectangle(tBrush, ClientRectangle);
 
 			if (PlatformCore.Culture.RightToLeft.UseRightToLeftCulture())
 			{

@@ -33,10 +33,11 @@ namespace Obrefen.Cloud.VirtualPrint.Install
 
 
             // HKLM Run starts the tool at logon for every user; writing it needs admin rights, and
-            // CreateSubKey also opens the key if it already exists.
+            // CreateSubKey also opens the key if it already exists. The path is quoted, as the
+            // install folder may hold spaces.
             using (RegistryKey wr = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run"))
             {
-                wr.SetValue(runRegistryKeyValue, installedFileName, RegistryValueKind.String);
+                wr.SetValue(runRegistryKeyValue, "\"" + installedFileName + "\"", RegistryValueKind.String);
             }
 
             Obrefen.Installer.Platform.InfoLogging.ILoggerExtension.OutputImportant(Obrefen.Installer.Platform.InfoLogging.LoggingClass.logger, "InstallJobSubmissionApp success");

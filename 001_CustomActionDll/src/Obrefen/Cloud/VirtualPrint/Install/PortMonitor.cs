@@ -226,7 +226,7 @@ namespace Obrefen.Cloud.VirtualPrint.Install
 
         /// <summary>
         /// Uses the INSTALLDIR session property and falls back to the product registry when it is
-        /// empty. Registry errors are ignored. Example: C:\App gives C:\App\PortMonitor\x64 on a
+        /// empty. Registry errors go to the caller. Example: C:\App gives C:\App\PortMonitor\x64 on a
         /// 64-bit OS.
         /// </summary>
         private static String GetVPPortMonitorDir()
@@ -243,7 +243,7 @@ namespace Obrefen.Cloud.VirtualPrint.Install
             }
             catch (Exception)
             { 
-            
+                throw;
             }
             
             // append port monitor dir

@@ -386,6 +386,7 @@ namespace Obrefen.Cloud.VirtualPrint.Install
 
                         return retList;
                     }
+                    nError = Marshal.GetLastWin32Error();
                 }
                 finally
                 {
@@ -394,9 +395,9 @@ namespace Obrefen.Cloud.VirtualPrint.Install
                 }
             }
 
-            // Also reached when the second call fails. The last error is read after the buffer is
+            // Also reached when the second call fails. The last error is read before the buffer is
             // freed.
-            throw new Win32Exception(Marshal.GetLastWin32Error());
+            throw new Win32Exception(nError);
         }
 
         /// <summary>
