@@ -25,11 +25,12 @@ namespace PlatformCore
             LoggingClass.logger.Output("serviceName: " + serviceName);
 
             string pServiceName = serviceName;
+            ServiceController service = null;
             try
             {
                 // Constructing the controller does not check that the service exists; a missing
                 // service surfaces on the first Status access and ends in the outer catch.
-                ServiceController service = new ServiceController(pServiceName);
+                service = new ServiceController(pServiceName);
                 //User may not have permission to stop the Service, hence the first try-catch block
                 try
                 {
@@ -74,6 +75,11 @@ namespace PlatformCore
             {
                 LoggingClass.logger.OutputWarning("StopService[Main Exception]: " + ex.Message);
             }
+            finally
+            {
+                if (service != null)
+                    service.Close();
+            }
             LoggingClass.logger.Output("StopService[false-1]");
             return false;
         }
@@ -92,10 +98,11 @@ namespace PlatformCore
             LoggingClass.logger.Output("throwExceptionOnFailure=" + throwExceptionOnFailure.ToString());
             LoggingClass.logger.Output("timeOut=" + timeOut.ToString());
             string pServiceName = serviceName;
+            ServiceController service = null;
 
             try
             {
-                ServiceController service = new ServiceController(pServiceName);
+                service = new ServiceController(pServiceName);
                 try
                 {
                     LoggingClass.logger.Output("Starting Service:" + serviceName);
@@ -214,6 +221,11 @@ namespace PlatformCore
                 }
                 LoggingClass.logger.Output("StartService[false-6]");
                 return false;
+            }
+            finally
+            {
+                if (service != null)
+                    service.Close();
             }
         }
 

@@ -27,7 +27,7 @@ namespace PlatformCore.UIScreens {
             InitializeComponent();
             InitDefaults();
             var list = new List<Control> { this, lbTitle, lbSubTitle, rBCreateLocal, lbCreateAccount, rbUseExisting, lbUseExisting };
-            list.Concat(this.panel1.Controls.OfType<Control>());
+            list.AddRange(this.panel1.Controls.OfType<Control>());
 
             I18NTranslation.I18NControls(list.ToArray());
             // Create-local is preselected, so pressing Next without a change goes to IRunNewUser.

@@ -49,7 +49,7 @@ namespace PlatformCore.UIScreens
 
 			InitializeComponent();
             List<Control> list = new List<Control>{this, lbTitle, lbSubTitle, lbInstallTo, btnChange};
-            list.Concat(this.panel1.Controls.OfType<Control>());
+            list.AddRange(this.panel1.Controls.OfType<Control>());
             
             I18NTranslation.I18NControls(list.ToArray());
             
