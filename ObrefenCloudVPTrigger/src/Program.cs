@@ -36,14 +36,14 @@ namespace Obrefen.Cloud.VPTrigger
 				// and only the message box is shown.
 				var metadata = GetMetadata();
 
-				bool isSystrayRunFirst = true;
+				bool isInstallerRunFirst = true;
 
-				string systrayPrinterPath = GetSystrayAppLocation(); //path : systray / work client installed directory;
+				string systrayAppPath = GetSystrayAppLocation(); //path : systray / work client installed directory;
 				// The installer path is kept when the registry value is absent or
 				// JobSubmission.exe is not on disk.
-				if (!(string.IsNullOrEmpty(systrayPrinterPath) || !File.Exists(systrayPrinterPath)))
+				if (!(string.IsNullOrEmpty(systrayAppPath) || !File.Exists(systrayAppPath)))
 				{
-					Version systrayAppVersion = GetVersion(systrayPrinterPath);
+					Version systrayAppVersion = GetVersion(systrayAppPath);
 					Version printerInstallerVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
 
 					// The tray app is launched unless this build is strictly newer than it and the
@@ -51,14 +51,14 @@ namespace Obrefen.Cloud.VPTrigger
 					// app makes CompareTo treat it as older.
 					if (!(printerInstallerVersion.CompareTo(systrayAppVersion) > 0 && IsUserAdministrator()))
 					{
-						isSystrayRunFirst = false;
+						isInstallerRunFirst = false;
 					}
 
 				}
 
-				if (!isSystrayRunFirst)
+				if (!isInstallerRunFirst)
 				{
-					Process.Start(systrayPrinterPath);
+					Process.Start(systrayAppPath);
 				}
 				else
 				{
@@ -94,7 +94,7 @@ namespace Obrefen.Cloud.VPTrigger
 			}
 			catch (Exception ex)
 			{
-				MessageBox.Show($"{ex.Message}", "Virtual Printer", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				MessageBox.Show(ex.Message, "Virtual Printer", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}
 
