@@ -31,15 +31,15 @@ namespace Windows8ToastHelper
                     break;
                 case VPNotificationIcon.Info:
                     toastXml = ToastNotificationManager.GetTemplateContent(ToastTemplateType.ToastImageAndText04);
-                    getImage(toastXml, taskData.Icon);
+                    SetImage(toastXml, taskData.Icon);
                     break;
                 case VPNotificationIcon.Warning:
                     toastXml = ToastNotificationManager.GetTemplateContent(ToastTemplateType.ToastImageAndText04);
-                    getImage(toastXml, taskData.Icon);
+                    SetImage(toastXml, taskData.Icon);
                     break;
                 case VPNotificationIcon.Error:
                     toastXml = ToastNotificationManager.GetTemplateContent(ToastTemplateType.ToastImageAndText04);
-                    getImage(toastXml, taskData.Icon);
+                    SetImage(toastXml, taskData.Icon);
                     break;
                 default:
                     toastXml = ToastNotificationManager.GetTemplateContent(ToastTemplateType.ToastText03);
@@ -103,8 +103,7 @@ namespace Windows8ToastHelper
             action.SetAttribute("arguments", arguments);
             action.SetAttribute("activationType", activationType);
 
-            var button = actions.AppendChild(action);
-            return button;
+            return actions.AppendChild(action);
         }
 
         /// <summary>
@@ -184,7 +183,7 @@ namespace Windows8ToastHelper
         /// Paths are resolved against the current working directory, so the Resources folder must
         /// be reachable from there.
         /// </summary>
-        private static void getImage(XmlDocument toastXml, VPNotificationIcon type)
+        private static void SetImage(XmlDocument toastXml, VPNotificationIcon type)
         {
             string imagePath = Path.GetFullPath("Resources/info.png");
             switch (type)
