@@ -74,11 +74,11 @@ namespace JobSubmission
             if (! lReturn)
             {
                 // The handle stays in a static field so the name lives as long as the process.
-                bool lNewUnRequired;
+                bool createdNew;
                 // If another copy creates the event between OpenExisting and here, createdNew is
                 // false and this copy counts as already running.
-                ewh = new EventWaitHandle(false, EventResetMode.AutoReset, Program.ewhName, out lNewUnRequired);
-                lReturn = ! lNewUnRequired;
+                ewh = new EventWaitHandle(false, EventResetMode.AutoReset, Program.ewhName, out createdNew);
+                lReturn = ! createdNew;
             }
 
             return lReturn;
