@@ -29,7 +29,7 @@ namespace Obrefen.Cloud.JobSubmission
     /// Passed as the timeout for every toast, including the one replayed on a tray-icon
     /// double-click.
     /// </summary>
-    private const int CloudServiceTimeout = 1000;
+    private const int ToastTimeout = 1000;
 
     public static string ObrefenCloudServicesName = "Obrefen® Workplace Cloud";
 
@@ -159,7 +159,7 @@ namespace Obrefen.Cloud.JobSubmission
         }
       }
 
-      _toastNotification.ShowToast(toastData, CloudServiceTimeout);
+      _toastNotification.ShowToast(toastData, ToastTimeout);
 
       // Offline errors are not kept for replay, and they also clear the earlier toast. After one,
       // a double-click shows nothing until a non-offline toast arrives.
@@ -379,7 +379,7 @@ namespace Obrefen.Cloud.JobSubmission
     {
       if (_lastToastDataShown != null)
       {
-        _toastNotification.ShowToast(_lastToastDataShown, CloudServiceTimeout);
+        _toastNotification.ShowToast(_lastToastDataShown, ToastTimeout);
       }
     }
 
@@ -399,10 +399,10 @@ namespace Obrefen.Cloud.JobSubmission
         // Try to load and create the Windows 8 Toast Notification helper by reflection to avoid referencing the Windows 8 only assembly
         var assembly = Assembly.LoadFrom(Path.Combine(PathUtils.GetMainExeDirectory(), WINDOWS_8_TOAST_HELPER));
         var type = assembly.GetType("Windows8ToastHelper.VPToastNotificationFactory");
-        IVPToastNotificationFactory vpToastNotificationFacotry = Activator.CreateInstance(type) as IVPToastNotificationFactory;
+        IVPToastNotificationFactory vpToastNotificationFactory = Activator.CreateInstance(type) as IVPToastNotificationFactory;
 
         // Create
-        windowsToastHelper = vpToastNotificationFacotry.CreateNotification(Environment.OSVersion);
+        windowsToastHelper = vpToastNotificationFactory.CreateNotification(Environment.OSVersion);
       }
       catch (Exception)
       {
