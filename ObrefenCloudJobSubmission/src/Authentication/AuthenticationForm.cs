@@ -94,7 +94,7 @@ namespace Obrefen.Cloud.JobSubmission.Authentication
 	        bool userInputIsValid;
             if (_authenticationResponse.IsAzureActiveDirectory())
 	        {
-		        userInputIsValid = AzureActiveDirectorValidateUserInput();
+		        userInputIsValid = AzureActiveDirectoryValidateUserInput();
 	        }
             else
             {
@@ -119,14 +119,14 @@ namespace Obrefen.Cloud.JobSubmission.Authentication
 				else if (_authenticationResponse.IsStep && !String.IsNullOrEmpty(_authenticationResponse.ServiceUrl))
 				{
 					// We have a URL for next step, call it
-					var d = GetStepDictionary();
-					_authenticationResponse = authentication.Step(d, _authenticationResponse.ServiceUrl);
+					var parameters = GetStepDictionary();
+					_authenticationResponse = authentication.Step(parameters, _authenticationResponse.ServiceUrl);
 				}
 				else if (!String.IsNullOrEmpty(_authenticationResponse.ServiceUrl))
 				{
 					// We had no params so just do the final step
-					var d = GetStepDictionary();
-					_authenticationToken = authentication.FinalStep(d, _authenticationResponse.ServiceUrl);
+					var parameters = GetStepDictionary();
+					_authenticationToken = authentication.FinalStep(parameters, _authenticationResponse.ServiceUrl);
 					DialogResult = DialogResult.OK;
 					Close();
 				}
@@ -205,7 +205,7 @@ namespace Obrefen.Cloud.JobSubmission.Authentication
             return returnValue;
         }
 
-        private bool AzureActiveDirectorValidateUserInput()
+        private bool AzureActiveDirectoryValidateUserInput()
         {
             bool returnValue = true;
 
@@ -251,7 +251,7 @@ namespace Obrefen.Cloud.JobSubmission.Authentication
 
         private IDictionary<string, string> GetStepDictionary()
         {
-			var d = new Dictionary<string, string>();
+			var parameters = new Dictionary<string, string>();
 
 			foreach (UiParamGroup uiParamGroup in _authenticationResponse.UiParamGroups)
 			{
@@ -262,12 +262,12 @@ namespace Obrefen.Cloud.JobSubmission.Authentication
 						// Empty values are left out of the request. If the same DictionaryName
 						// appears in two groups with values, Add throws and the generic error is
 						// shown.
-						d.Add(uiParam.DictionaryName, uiParam.DictionaryValue);
+						parameters.Add(uiParam.DictionaryName, uiParam.DictionaryValue);
 					}
 				}
 			}
 
-			return d;
+			return parameters;
         }
 
         private TextBox FindTextboxByName(string dictionaryName)
@@ -368,7 +368,7 @@ namespace Obrefen.Cloud.JobSubmission.Authentication
 
             // The text box starts 50 px past the measured label text. Example: a label 120 px wide
             // puts the box at x = 13 + 120 + 50 = 183.
-            TextBox box = CreateTextBox(13 + size.Width + 50, startY, String.Format("{0}", uiParam.DictionaryName),
+            TextBox box = CreateTextBox(13 + size.Width + 50, startY, uiParam.DictionaryName,
                 uiParam.DictionaryValue);
 
             if (uiParam.IsSecure)
@@ -472,7 +472,7 @@ namespace Obrefen.Cloud.JobSubmission.Authentication
                                         new UiParam
                                         {
                                             // Must match the "email" name used in btnSubmit_Click
-                                            // and AzureActiveDirectorValidateUserInput.
+                                            // and AzureActiveDirectoryValidateUserInput.
                                             DictionaryName = 
                                             "email",
                                             DictionaryValue = 
