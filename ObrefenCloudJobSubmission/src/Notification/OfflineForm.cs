@@ -44,8 +44,8 @@ namespace Obrefen.Cloud.JobSubmission.Notification
         public DialogResult ShowDialog(VPOfflineTaskBase incomingTask)
         {
             // A task that is not a VPOfflineTask reaches InitializeContext as null.
-            var functionTask = incomingTask as VPOfflineTask;
-            this.offlineControl.InitializeContext(functionTask);
+            var offlineTask = incomingTask as VPOfflineTask;
+            this.offlineControl.InitializeContext(offlineTask);
             // The context is set before this call because ShowDialog blocks until the form closes.
             return base.ShowDialog();
         }

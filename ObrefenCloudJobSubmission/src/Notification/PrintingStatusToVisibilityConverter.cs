@@ -19,10 +19,10 @@ namespace Obrefen.Cloud.JobSubmission.Notification
             {
                 VPOfflinePrintingStatus status = (VPOfflinePrintingStatus)value;
                 bool isProcessing = false;
-                string str = parameter as string;
-                if (!string.IsNullOrEmpty(str))
+                string parameterText = parameter as string;
+                if (!string.IsNullOrEmpty(parameterText))
                 {
-                    isProcessing = str.Equals("processing", StringComparison.InvariantCultureIgnoreCase);
+                    isProcessing = parameterText.Equals("processing", StringComparison.InvariantCultureIgnoreCase);
                 }
                 if (isProcessing)
                 {
