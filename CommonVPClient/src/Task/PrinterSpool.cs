@@ -6,8 +6,8 @@ namespace Obrefen.Cloud.CommonVPClient.Task
 
     /// <summary>
     /// The print spooler call of the printer installation that the installer's WinSpool (compiled in
-    /// from 001, which adds and configures the ports) lacks: adding the printer. Returns 0 on success,
-    /// otherwise a Win32 status code.
+    /// from the custom actions, which adds and configures the ports) lacks: adding the printer.
+    /// Returns 0 on success, otherwise a Win32 status code.
     /// </summary>
     internal static class PrinterSpool
     {
