@@ -356,10 +356,10 @@ namespace Obrefen.Cloud.VirtualPrint.Install
         {
             List<MONITOR_INFO_2> retList = new List<MONITOR_INFO_2>();
             uint cbBuf = 0;
-            uint pcbNeeded = 0; 
+            uint pcReturned = 0; 
             // Probe call with no buffer. It must fail with an insufficient buffer and fill cbBuf
             // with the size needed.
-            if (EnumMonitors(null, 2, IntPtr.Zero, 0, ref cbBuf, ref pcbNeeded))
+            if (EnumMonitors(null, 2, IntPtr.Zero, 0, ref cbBuf, ref pcReturned))
             {
                 throw new Exception("EnumMonitors should fail!");
             }
@@ -371,14 +371,12 @@ namespace Obrefen.Cloud.VirtualPrint.Install
 
                 try
                 {
-                    if (EnumMonitors(null, 2, pBuffer, cbBuf, ref cbBuf, ref pcbNeeded))
+                    if (EnumMonitors(null, 2, pBuffer, cbBuf, ref cbBuf, ref pcReturned))
                     {
                         IntPtr pData = pBuffer;
                         Type type = typeof(MONITOR_INFO_2);
                         int size = Marshal.SizeOf(type);
-                        // The last argument of EnumMonitors is the count returned, so pcbNeeded
-                        // holds the number of entries here despite its name.
-                        for (int i = 0; i < pcbNeeded; i++)
+                        for (int i = 0; i < pcReturned; i++)
                         {
                             retList.Add((MONITOR_INFO_2)Marshal.PtrToStructure(pData, type));
                             pData = IncrementPtr(pData, size);
@@ -524,10 +522,10 @@ namespace Obrefen.Cloud.VirtualPrint.Install
         }
         public static bool DoesMonitorExists(string monitorName)
         {
-            List<MONITOR_INFO_2> lm = GetMonitors();
+            List<MONITOR_INFO_2> monitors = GetMonitors();
             // Compares names by ordinal, case-sensitive string equality. GetMonitors can throw
             // Win32Exception.
-            return lm.Exists(m => m.pName == monitorName);
+            return monitors.Exists(m => m.pName == monitorName);
         }
 
         /// <summary>
