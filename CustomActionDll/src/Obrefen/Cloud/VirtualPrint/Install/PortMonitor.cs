@@ -75,8 +75,7 @@ namespace Obrefen.Cloud.VirtualPrint.Install
                 int code;
                 bool success = WinSpool.DeleteMonitor(PortMonitorName, out code);
 
-                string str = string.Format("DeleteMonitor success:{0}, errorCode:{1}", success, code);
-                logger.Output(str);
+                logger.Output(string.Format("DeleteMonitor success:{0}, errorCode:{1}", success, code));
 
                 // The spooler is stopped before touching the registry and the copied files, and
                 // the finally block always restarts it, even when removal throws.
@@ -329,10 +328,10 @@ namespace Obrefen.Cloud.VirtualPrint.Install
             using (ServiceController svcController = new ServiceController(printSpoolerServiceName))
             {
                 // A service that cannot stop is left running, and the copy then goes ahead anyway.
-                bool yesno = svcController.CanStop;
-                logger.Output("Can we stop the spooler:  " + yesno);
+                bool canStop = svcController.CanStop;
+                logger.Output("Can we stop the spooler:  " + canStop);
 
-                   if (yesno)
+                   if (canStop)
                     {
 
                         switch (svcController.Status)
