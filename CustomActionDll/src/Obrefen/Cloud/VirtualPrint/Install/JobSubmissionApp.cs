@@ -26,10 +26,10 @@ namespace Obrefen.Cloud.VirtualPrint.Install
       
         public static void InstallJobSubmissionApp(String INSTALLDIR)
         {
-            Obrefen.Installer.Platform.InfoLogging.ILoggerExtension.OutputHeader(Obrefen.Installer.Platform.InfoLogging.LoggingClass.logger, "InstallJobSubmissionApp");
+            logger.OutputHeader("InstallJobSubmissionApp");
 
             string installedFileName = Path.Combine(INSTALLDIR, Path.Combine("JobSubmission", JobSubmissionFileName));
-            Obrefen.Installer.Platform.InfoLogging.ILoggerExtension.Output(logger, string.Format("installedFileName: {0}", installedFileName));
+            logger.Output(string.Format("installedFileName: {0}", installedFileName));
 
 
             // HKLM Run starts the tool at logon for every user; writing it needs admin rights, and
@@ -40,7 +40,7 @@ namespace Obrefen.Cloud.VirtualPrint.Install
                 wr.SetValue(runRegistryKeyValue, "\"" + installedFileName + "\"", RegistryValueKind.String);
             }
 
-            Obrefen.Installer.Platform.InfoLogging.ILoggerExtension.OutputImportant(Obrefen.Installer.Platform.InfoLogging.LoggingClass.logger, "InstallJobSubmissionApp success");
+            logger.OutputImportant("InstallJobSubmissionApp success");
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace Obrefen.Cloud.VirtualPrint.Install
         /// </summary>
         public static void UninstallJobSubmissionApp()
         {
-            Obrefen.Installer.Platform.InfoLogging.ILoggerExtension.OutputHeader(Obrefen.Installer.Platform.InfoLogging.LoggingClass.logger, "UninstallJobSubmissionApp");
+            logger.OutputHeader("UninstallJobSubmissionApp");
 
             // The running tool is stopped first, so a failure here leaves the Run entry in place.
             StopRunningInstance();
@@ -60,7 +60,7 @@ namespace Obrefen.Cloud.VirtualPrint.Install
                 wr.DeleteValue(runRegistryKeyValue, false);
             }
 
-            Obrefen.Installer.Platform.InfoLogging.ILoggerExtension.OutputImportant(Obrefen.Installer.Platform.InfoLogging.LoggingClass.logger, "UninstallJobSubmissionApp success");
+            logger.OutputImportant("UninstallJobSubmissionApp success");
         }
 
        
@@ -71,7 +71,7 @@ namespace Obrefen.Cloud.VirtualPrint.Install
         /// </summary>
         public static void StopRunningInstance()
         {
-            Obrefen.Installer.Platform.InfoLogging.ILoggerExtension.Output(Obrefen.Installer.Platform.InfoLogging.LoggingClass.logger, "Stop the JobSubmission app");
+            logger.Output("Stop the JobSubmission app");
 
             // The process name is the file name without ".exe", which is how GetProcessesByName
             // matches processes.
