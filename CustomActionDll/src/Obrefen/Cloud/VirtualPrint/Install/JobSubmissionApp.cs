@@ -35,9 +35,9 @@ namespace Obrefen.Cloud.VirtualPrint.Install
             // HKLM Run starts the tool at logon for every user; writing it needs admin rights, and
             // CreateSubKey also opens the key if it already exists. The path is quoted, as the
             // install folder may hold spaces.
-            using (RegistryKey wr = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run"))
+            using (RegistryKey runKey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run"))
             {
-                wr.SetValue(runRegistryKeyValue, "\"" + installedFileName + "\"", RegistryValueKind.String);
+                runKey.SetValue(runRegistryKeyValue, "\"" + installedFileName + "\"", RegistryValueKind.String);
             }
 
             logger.OutputImportant("InstallJobSubmissionApp success");
@@ -53,11 +53,11 @@ namespace Obrefen.Cloud.VirtualPrint.Install
             // The running tool is stopped first, so a failure here leaves the Run entry in place.
             StopRunningInstance();
 
-            using (RegistryKey wr = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run"))
+            using (RegistryKey runKey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run"))
             {
                 // With throwOnMissingValue set to false, uninstalling when the value is already
                 // gone does not throw.
-                wr.DeleteValue(runRegistryKeyValue, false);
+                runKey.DeleteValue(runRegistryKeyValue, false);
             }
 
             logger.OutputImportant("UninstallJobSubmissionApp success");
