@@ -49,7 +49,7 @@ namespace CustomActionDll
             }
             catch (Exception ex)
             {
-                logger.OutputError("[InstallExecuteSeq]exception: " + ex.Message.ToString());
+                logger.OutputError("[InstallExecuteSeq]exception: " + ex.Message);
                 // The error text is built from the bootstrapper's PRODUCTNAME with a fixed numeric
                 // suffix appended.
                 PlatformCore.Session.SendMsiError(string.Format(Product.GetStringFromEnum("SDE_INSTALLATION_FAILED_WILL"), CustomActionDll.Bootstrapper.BootstrapperState.bssession["PRODUCTNAME"]) + "52768");
@@ -128,8 +128,8 @@ namespace CustomActionDll
                 {
                     // The lowered value is only logged, and the tool is started whether the
                     // install is silent or not.
-                    String bSilentInstall = PlatformCore.Session.GetSessionProperty("SILENT_INSTALL").ToLower();
-                    logger.OutputImportant("SilentInstall" + bSilentInstall);
+                    String silentInstall = PlatformCore.Session.GetSessionProperty("SILENT_INSTALL").ToLower();
+                    logger.OutputImportant("SilentInstall" + silentInstall);
                     String FilePath = System.IO.Path.Combine(PlatformCore.Session.GetSessionProperty("INSTALLDIR"),"JobSubmission\\JobSubmission.exe");
                     logger.Output("Path to JobSubmission exe: " + FilePath);
 
@@ -148,7 +148,7 @@ namespace CustomActionDll
                 }
                 catch (Exception ex)
                 {
-                    logger.OutputError("[PostInstallFinalize]exception - 1: " + ex.Message.ToString());
+                    logger.OutputError("[PostInstallFinalize]exception - 1: " + ex.Message);
                 }
 
                 logger.Output("[PostInstallFinalize]success");
@@ -191,8 +191,7 @@ namespace CustomActionDll
         public ActionResult SilentExecuteValidations(Session session)
         {
             logger.OutputHeader("[SilentExecuteValidations]");
-            ActionResult actionResult = MicroActions.RunSilentValidations();
-            return actionResult;
+            return MicroActions.RunSilentValidations();
         }
 
         /// <summary>
