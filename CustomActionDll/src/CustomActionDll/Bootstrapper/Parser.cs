@@ -41,10 +41,10 @@ namespace CustomActionDll.Bootstrapper
             ParamFile pf = new ParamFile(keyParamsFile);
 
             // Parse the COMMAND_LINE parameters
-            Dictionary<string, string> EnvValues = CommandLine.Parse(commandLine);
-            foreach (KeyValuePair<string, string> autoIndexEntry in EnvValues)
+            Dictionary<string, string> parameters = CommandLine.Parse(commandLine);
+            foreach (KeyValuePair<string, string> parameter in parameters)
             {
-                pf.Write(autoIndexEntry.Key, autoIndexEntry.Value);
+                pf.Write(parameter.Key, parameter.Value);
             }
 
             return true;
