@@ -24,13 +24,12 @@ namespace PlatformCore
             LoggingClass.logger.Output("[StopService]");
             LoggingClass.logger.Output("serviceName: " + serviceName);
 
-            string pServiceName = serviceName;
             ServiceController service = null;
             try
             {
                 // Constructing the controller does not check that the service exists; a missing
                 // service surfaces on the first Status access and ends in the outer catch.
-                service = new ServiceController(pServiceName);
+                service = new ServiceController(serviceName);
                 //User may not have permission to stop the Service, hence the first try-catch block
                 try
                 {
@@ -97,12 +96,11 @@ namespace PlatformCore
             LoggingClass.logger.Output("retries=" + retries.ToString());
             LoggingClass.logger.Output("throwExceptionOnFailure=" + throwExceptionOnFailure.ToString());
             LoggingClass.logger.Output("timeOut=" + timeOut.ToString());
-            string pServiceName = serviceName;
             ServiceController service = null;
 
             try
             {
-                service = new ServiceController(pServiceName);
+                service = new ServiceController(serviceName);
                 try
                 {
                     LoggingClass.logger.Output("Starting Service:" + serviceName);
