@@ -59,7 +59,7 @@ namespace PlatformCore
             string ret = string.Empty;
             try
             {
-               ret = (string)_session[propName].Trim();
+               ret = _session[propName].Trim();
             }
             catch { }
             return ret;
@@ -82,7 +82,7 @@ namespace PlatformCore
             try
             {
                 if (!Session.RUN_FOR_DEV)
-                    propValue = (string)_session[propName].Trim();
+                    propValue = _session[propName].Trim();
                 if (!string.IsNullOrEmpty(propValue))
                 {
                     LoggingClass.logger.Output("Return the ConvertToBool for: " + propValue);
