@@ -29,10 +29,10 @@ namespace PlatformCore
 			{
 				//convert lancode into 'RunTime' lancode
 				string lang = Cultures.CultureCodeToCultureString(lanCode);
-                String assembofobj = "PlatformCore.StringResources.InstallerLibrary" + lang;
+                String baseName = "PlatformCore.StringResources.InstallerLibrary" + lang;
 		        //only look for the string at the current installer language
-				ResourceManager ir = new ResourceManager(assembofobj, typeof(I18NTranslation).Assembly);
-				returnString = ir.GetString(pvEnum.Trim());
+				ResourceManager resources = new ResourceManager(baseName, typeof(I18NTranslation).Assembly);
+				returnString = resources.GetString(pvEnum.Trim());
 				if (!string.IsNullOrEmpty(returnString))
 				{
 					return returnString;
@@ -65,8 +65,8 @@ namespace PlatformCore
 				string lang = Cultures.CultureCodeToCultureString(lanCode);
 
 				//only look for the string at the current installer language
-				ResourceManager ir = new ResourceManager("PlatformCore.StringResources.InstallerLibrary" + lang, typeof(I18NTranslation).Assembly);
-				returnString = ir.GetString(pvEnum.Trim());
+				ResourceManager resources = new ResourceManager("PlatformCore.StringResources.InstallerLibrary" + lang, typeof(I18NTranslation).Assembly);
+				returnString = resources.GetString(pvEnum.Trim());
 				if (string.IsNullOrEmpty(returnString))
 				{
 					return "{Ters}" + pvEnum;

@@ -118,11 +118,9 @@ namespace PlatformCore
 				//iterate control list for controls to be I18N formatted.
 				for (int i = 0; i < pvControls.Length; i++)
 				{
-					string lout = pvControls[i].GetType().ToString();
 					// The control's current Text is treated as a resource key; when no translation
 					// exists the key stays as the text.
-					string mtext = GetStringFromEnum(pvControls[i].Text);
-					pvControls[i].Text = mtext;
+					pvControls[i].Text = GetStringFromEnum(pvControls[i].Text);
 
 					//possibly override the control text with a custom [prop]
 					for (Match LMatch = I18NFilter.Match(pvControls[i].Text); LMatch.Success; LMatch = LMatch.NextMatch())
