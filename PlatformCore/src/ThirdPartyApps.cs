@@ -91,13 +91,13 @@ namespace PlatformCore
 			{
 				string tRegPath = RootThirdPartyKey + "\\" + pvApp.ToString();
 				logger.Output("tRegPath: " + tRegPath);
-				RegistryKey lXPAKey = lKey.CreateSubKey(tRegPath);
+				RegistryKey lAppKey = lKey.CreateSubKey(tRegPath);
 
 				// The date is written in the current culture's format, so reading it back on a
 				// machine with other regional settings may not parse.
-				lXPAKey.SetValue("InstallDate", DateTime.Now.ToString());
-				lXPAKey.SetValue("Version", pvAppVersion);
-				lXPAKey.Close();
+				lAppKey.SetValue("InstallDate", DateTime.Now.ToString());
+				lAppKey.SetValue("Version", pvAppVersion);
+				lAppKey.Close();
 
 				logger.Output("Successfully added in the first 2 value keys");
 			}
@@ -116,11 +116,11 @@ namespace PlatformCore
 				string tRegPath = RootThirdPartyKey + "\\" + pvApp.ToString();
 				logger.Output("tRegPath: " + tRegPath);
 
-				RegistryKey lXPAKey = lKey.CreateSubKey(tRegPath) ;
+				RegistryKey lAppKey = lKey.CreateSubKey(tRegPath) ;
 				// Despite the parameter name, this writes a value, not a subkey, under the app
 				// key.
-				lXPAKey.SetValue(pvSubKeyName, pvValue);
-				lXPAKey.Close();
+				lAppKey.SetValue(pvSubKeyName, pvValue);
+				lAppKey.Close();
 				logger.Output("Successfully added in subkey: " + pvSubKeyName + " with the value: " + pvValue);
 			}
 		}
