@@ -36,12 +36,12 @@ namespace PlatformCore.UIScreens
             // session is read at construction, not on Load.
             InitDefaults();
 
-            IEnumerable<System.Windows.Forms.Control> Temp = new List<System.Windows.Forms.Control> () {this, lbTitle, lbSubTitle, lbSQLServerName, 
+            IEnumerable<System.Windows.Forms.Control> controls = new List<System.Windows.Forms.Control> () {this, lbTitle, lbSubTitle, lbSQLServerName, 
                 rdCreateNew, lbDBName, lbDBInfo, rdUseExisting, lbSelectDB, lbDBBackup, btnTest};
 
             // The combo, the text box and lbDBServer are left out because their text is data
             // rather than resource keys.
-            I18NTranslation.I18NControls(Temp.ToArray());
+            I18NTranslation.I18NControls(controls.ToArray());
 
             cbSelectedDatabase.MouseHover += new System.EventHandler(cbSelectedDatabase_MouseHover);
             lbDBServer.MouseHover += new System.EventHandler(lbDBServer_MouseHover);
