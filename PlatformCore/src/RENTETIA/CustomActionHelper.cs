@@ -207,13 +207,13 @@ namespace RENTETIA
                     if(Convert.ToBoolean(session["UPGRADEINSTALL"]))
                     {
                         logger.Output("Upgrade detected, check for previous databases");
-                        string SqlVals = PlatformCore.Product.ReadValueFromProductRegistry("SQL_SERVER", false);
+                        string sqlServer = PlatformCore.Product.ReadValueFromProductRegistry("SQL_SERVER", false);
                         string dbName = PlatformCore.Product.ReadValueFromProductRegistry("SQL_DB", false);
                         string dbType = PlatformCore.Product.ReadValueFromProductRegistry("SQL_DBTYPE", false);
 
                         // Both server and database name must be present. A missing type alone does
                         // not block reuse; an empty SQL_DBTYPE is then copied into the session.
-                        if (!string.IsNullOrEmpty(SqlVals) && !string.IsNullOrEmpty(dbName))
+                        if (!string.IsNullOrEmpty(sqlServer) && !string.IsNullOrEmpty(dbName))
                         {
                             logger.Output("Found previous primary database server and database name");
                             logger.Output("Set GOTPREVDBVALS to true");
@@ -226,10 +226,10 @@ namespace RENTETIA
                             //Call user session to ask whether to reuse previous values:
                             if (Convert.ToBoolean(session["USEPREVDBVALS"]))
                             {
-                                logger.Output("Resetting SQL_SERVER: " + SqlVals);
+                                logger.Output("Resetting SQL_SERVER: " + sqlServer);
                                 logger.Output("Setting SQL_DB: " + dbName);
                                 logger.Output("Setting SQL_TYPE: " + dbType);
-                                session["SQL_SERVER"] = SqlVals;
+                                session["SQL_SERVER"] = sqlServer;
                                 session["SQL_DB"] = dbName;
                                 session["SQL_DBTYPE"] = dbType;
                             }
@@ -241,11 +241,11 @@ namespace RENTETIA
                         }
 
                         //do the same for secondary database if applicable
-                        SqlVals = PlatformCore.Product.ReadValueFromProductRegistry("SQL_SERVER2", false);
+                        sqlServer = PlatformCore.Product.ReadValueFromProductRegistry("SQL_SERVER2", false);
                         dbName = PlatformCore.Product.ReadValueFromProductRegistry("SQL_DB2", false);
                         dbType = PlatformCore.Product.ReadValueFromProductRegistry("SQL_DBTYPE2", false);
 
-                        if (!string.IsNullOrEmpty(SqlVals) && !string.IsNullOrEmpty(dbName))
+                        if (!string.IsNullOrEmpty(sqlServer) && !string.IsNullOrEmpty(dbName))
                         {
                             logger.Output("Found previous secondary database server and database name");
                             logger.Output("Set GOTPREVDBVALS2 to true");
@@ -255,10 +255,10 @@ namespace RENTETIA
                             //Call user session to ask whether to reuse previous values:
                             if (Convert.ToBoolean(session["USEPREVDBVALS2"]))
                             {
-                                logger.Output("Resetting SQL_SERVER2: " + SqlVals);
+                                logger.Output("Resetting SQL_SERVER2: " + sqlServer);
                                 logger.Output("Setting SQL_DB2: " + dbName);
                                 logger.Output("Setting SQL_TYPE2: " + dbType);
-                                session["SQL_SERVER2"] = SqlVals;
+                                session["SQL_SERVER2"] = sqlServer;
                                 session["SQL_DB2"] = dbName;
                                 session["SQL_DBTYPE2"] = dbType;
                             }
