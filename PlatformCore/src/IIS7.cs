@@ -7,7 +7,7 @@ using Obrefen.Installer.Platform.InfoLogging;
 namespace PlatformCore
 {
 	/// <summary>
-	/// Summary description for IIS6_ in InstallUninstall
+	/// Settings of IIS 7 application pools, written through the IIS metabase.
 	/// </summary>
 	public class IIS7 : LoggingClass
 	{

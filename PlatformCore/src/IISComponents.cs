@@ -9,7 +9,7 @@ using System.Security.Principal;
 namespace PlatformCore
 {
 	/// <summary>
-	/// Summary description for IIS_Prereqs in InstallUninstall
+	/// Reads the registry values by which IIS marks its installed components.
 	/// </summary>
 	public class IISComponents : LoggingClass
 	{
