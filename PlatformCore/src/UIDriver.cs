@@ -374,19 +374,19 @@ namespace PlatformCore
         public static void LaunchInstallSuccess()
         {
             Application.EnableVisualStyles();
-            ILoggerExtension.OutputImportant(logger, "[LaunchInstallSuccess]", null, 3);
+            logger.OutputImportant("[LaunchInstallSuccess]", null, 3);
 
             // supress form launch if in silent mode
             bool tIsSilentInstall = Convert.ToBoolean(Session.GetSessionProperty("SILENT_INSTALL"));
 
             if (!tIsSilentInstall)
             {
-                ILoggerExtension.Output(logger, "LaunchInstallSuccess", null, 3);
+                logger.Output("LaunchInstallSuccess", null, 3);
                 LaunchFinalUIScreen(FinalUIForms.Success);
             }
             else
             {
-                ILoggerExtension.Output(logger, "LaunchInstallSuccess. Do not launch Form - this is silent mode.", null, 3);
+                logger.Output("LaunchInstallSuccess. Do not launch Form - this is silent mode.", null, 3);
             }
         }
 
@@ -399,12 +399,12 @@ namespace PlatformCore
 
 			if (!tIsSilentInstall)
 			{
-				ILoggerExtension.Output(logger, "LaunchSetupInterrupted", null, 3);
+				logger.Output("LaunchSetupInterrupted", null, 3);
 				LaunchFinalUIScreen(FinalUIForms.Interrupted);
 			}
 			else
 			{
-				ILoggerExtension.Output(logger, "LaunchSetupInterrupted. Do not launch Form - this is silent mode.", null, 3);
+				logger.Output("LaunchSetupInterrupted. Do not launch Form - this is silent mode.", null, 3);
 			}
 		}
 
@@ -417,12 +417,12 @@ namespace PlatformCore
 
 			if (!tIsSilentInstall)
 			{
-				ILoggerExtension.Output(logger, "LaunchSetupError", null, 3);
+				logger.Output("LaunchSetupError", null, 3);
 				LaunchFinalUIScreen(FinalUIForms.Error);
 			}
 			else
 			{
-				ILoggerExtension.Output(logger, "LaunchSetupError. Do not launch Form - this is silent mode.", null, 3);
+				logger.Output("LaunchSetupError. Do not launch Form - this is silent mode.", null, 3);
 			}
 		}
 
@@ -432,7 +432,7 @@ namespace PlatformCore
 		/// </summary>
 		public static void LaunchFinalUIScreen(FinalUIForms tForm)
 		{
-			ILoggerExtension.Output(logger, "LaunchFinalUIScreen", null, 3);
+			logger.Output("LaunchFinalUIScreen", null, 3);
 			try
 			{
 				Form tScreen;
@@ -449,8 +449,8 @@ namespace PlatformCore
 			}
 			catch (Exception ex)
 			{
-				ILoggerExtension.OutputError(logger, "LaunchFinalUIScreen: " + ex.Message, null, 3);
-				ILoggerExtension.OutputError(logger, "StackTrace: " + ex.StackTrace, null, 3);				
+				logger.OutputError("LaunchFinalUIScreen: " + ex.Message, null, 3);
+				logger.OutputError("StackTrace: " + ex.StackTrace, null, 3);				
 			}
 			return;
 		}
@@ -479,9 +479,9 @@ namespace PlatformCore
                     Application.DoEvents();
 
                     Form tForm = (Form)UIScreenStack.Peek();
-                    ILoggerExtension.Output(logger, "InstallWelcome - Peeked (Show): " + tForm.GetType().Name, null, 3);
+                    logger.Output("InstallWelcome - Peeked (Show): " + tForm.GetType().Name, null, 3);
 
-                    ILoggerExtension.Output(logger, "InstallWelcome - Stack Count: " + UIScreenStack.Count, null, 3);
+                    logger.Output("InstallWelcome - Stack Count: " + UIScreenStack.Count, null, 3);
 
                     Application.EnableVisualStyles();
 
@@ -504,7 +504,7 @@ namespace PlatformCore
             }
             catch (Exception ex)
             {
-                ILoggerExtension.OutputError(logger, "[StartUIChain]exception: " + ex.Message, null, 3);
+                logger.OutputError("[StartUIChain]exception: " + ex.Message, null, 3);
                 throw;
             }
         }
@@ -514,8 +514,8 @@ namespace PlatformCore
 		/// </summary>
 		public static void SetNextForm(Form pvNextForm)
 		{
-			ILoggerExtension.Output(logger, "[SetNextForm]", null, 3);
-			ILoggerExtension.Output(logger, "pvNextForm: " + pvNextForm.ToString(), null, 3);
+			logger.Output("[SetNextForm]", null, 3);
+			logger.Output("pvNextForm: " + pvNextForm.ToString(), null, 3);
 			UIScreenStack.Push(pvNextForm);
 		}
 

@@ -12,7 +12,7 @@ namespace PlatformCore
 		[Obsolete("Use Obrefen.Installer.Platform.Core.Uninstall.ForUpgrade() going forward")]
 		public static bool UninstallingForUpgrade(bool pvReg86)
 		{
-			ILoggerExtension.Output(logger,"UninstallingForUpgrade", null, 3);		
+			logger.Output("UninstallingForUpgrade", null, 3);		
 			
 			try
 			{
@@ -24,7 +24,7 @@ namespace PlatformCore
 
 					if(tKey.GetValue("uninstall_for_upgrade", null) != null)
 					{
-						ILoggerExtension.Output(logger,"This uninstallation should be occuring because of an upgrade", null, 3);
+						logger.Output("This uninstallation should be occuring because of an upgrade", null, 3);
 						tKey.Close();
 						return true;
 					}
@@ -33,7 +33,7 @@ namespace PlatformCore
 			}
 			catch(Exception e)
 			{
-				ILoggerExtension.OutputError(logger,"[UninstallingForUpgrade]exception: " + e.Message, null, 3);
+				logger.OutputError("[UninstallingForUpgrade]exception: " + e.Message, null, 3);
 			}
 
 			return false;

@@ -24,7 +24,7 @@ namespace PlatformCore
 		/// <returns>The property value or empty string if not found</returns>
 		public static string GetPropertyValue(string PropName)
 		{
-			ILoggerExtension.Output(logger,"PropName: " + PropName, null, 3);
+			logger.Output("PropName: " + PropName, null, 3);
 
 			string tValue = String.Empty;
 			try
@@ -33,13 +33,13 @@ namespace PlatformCore
 				// If loading throws, the cache stays null, so the next call tries again.
 				if(UninstallProps == null)
 				{
-					ILoggerExtension.Output(logger,"UninstallProps == null, initialize from registry", null, 3);
+					logger.Output("UninstallProps == null, initialize from registry", null, 3);
 					UninstallProps = DeferredSession.DeSerializeArrayList(Product.ReadValueFromProductRegistry("ExecuteProps",false));
-					ILoggerExtension.Output(logger, string.Format("Loaded {0} properties ",UninstallProps.Count.ToString()), null, 3);
+					logger.Output(string.Format("Loaded {0} properties ",UninstallProps.Count.ToString()), null, 3);
 				}
 				else
 				{					
-					ILoggerExtension.Output(logger,"UninstallProps was initialized", null, 3);
+					logger.Output("UninstallProps was initialized", null, 3);
 
 				}
 				IEnumerator tEnum = UninstallProps.GetEnumerator();
@@ -52,7 +52,7 @@ namespace PlatformCore
 					// PropName throws; the error is logged and an empty string is returned.
 					if(tProperty.PropertyName.ToLower() == PropName.ToLower())
 					{																
-						ILoggerExtension.Output(logger,"Found Property: " + tProperty.PropertyName, null, 3);
+						logger.Output("Found Property: " + tProperty.PropertyName, null, 3);
 
 						tValue = tProperty.PropertyValue;
 						break;
@@ -61,9 +61,9 @@ namespace PlatformCore
 			}
 			catch(Exception e)
 			{
-				ILoggerExtension.OutputError(logger,"[GetPropertyValue]exception: " + e.Message, null, 3);
+				logger.OutputError("[GetPropertyValue]exception: " + e.Message, null, 3);
 			}
-			ILoggerExtension.Output(logger,"Return a property value of: " + tValue, null, 3);
+			logger.Output("Return a property value of: " + tValue, null, 3);
 
 			return tValue;
 		}

@@ -19,13 +19,13 @@ namespace PlatformCore
 		/// </summary>
 		public static Stream FindResourceStream(string PVAssembly, Assembly LocalObj)
 		{
-			ILoggerExtension.Output(logger,"PVAssembly=" + PVAssembly, null, 3);
-			ILoggerExtension.Output(logger,"LocalObj.ToString()=" + LocalObj.GetName().FullName, null, 3);
+			logger.Output("PVAssembly=" + PVAssembly, null, 3);
+			logger.Output("LocalObj.ToString()=" + LocalObj.GetName().FullName, null, 3);
 			Stream tFileStream = null;
 			string[] names = LocalObj.GetManifestResourceNames();
 			for (int i = 0; i < names.Length; i++)
 			{
-				ILoggerExtension.Output(logger,"names[" + i + "]=" + names[i], null, 3);
+				logger.Output("names[" + i + "]=" + names[i], null, 3);
 				if (names[i].ToLower().EndsWith(PVAssembly.ToLower()))
 				{
 					tFileStream = LocalObj.GetManifestResourceStream(names[i]);
@@ -40,18 +40,18 @@ namespace PlatformCore
 		/// </summary>
 		public static string ExtractAssembly(string PVAssembly, Assembly LocalObj)
 		{
-			ILoggerExtension.Output(logger,"PVAssembly: " + PVAssembly, null, 3);
-			ILoggerExtension.Output(logger,"LocalObj.ToString(): " + LocalObj.GetName().FullName, null, 3);
+			logger.Output("PVAssembly: " + PVAssembly, null, 3);
+			logger.Output("LocalObj.ToString(): " + LocalObj.GetName().FullName, null, 3);
 
 			string tFilePath = Path.GetDirectoryName(LocalObj.Location) + "\\" + PVAssembly;
-			ILoggerExtension.Output(logger,"tFilePath: " + tFilePath, null, 3);
+			logger.Output("tFilePath: " + tFilePath, null, 3);
 
 			string tNS = LocalObj.GetType().Namespace;
-			ILoggerExtension.Output(logger,"tNS: " + tNS, null, 3);
+			logger.Output("tNS: " + tNS, null, 3);
 
 			Stream rStream = FindResourceStream(PVAssembly, LocalObj);
 			
-			ILoggerExtension.Output(logger,"Stream Out Assembly to >" + tFilePath, null, 3);
+			logger.Output("Stream Out Assembly to >" + tFilePath, null, 3);
 			try
 			{
 				using (rStream)
@@ -69,7 +69,7 @@ namespace PlatformCore
 			}
 			catch (Exception ex)
 			{
-				ILoggerExtension.OutputError(logger, "[ExtractAssembly]exception: " + ex.Message, null, 3);
+				logger.OutputError("[ExtractAssembly]exception: " + ex.Message, null, 3);
 				throw;
 			}
 			return tFilePath;
@@ -85,8 +85,8 @@ namespace PlatformCore
         [Obsolete("Please use same function in class: Obrefen.Installer.Platform.Core.Helpers ")]
 		public static bool MakeReadOnlyWriteable(string file)
 		{
-			ILoggerExtension.Output(logger,"[MakeReadOnlyWriteable]", null, 3);
-			ILoggerExtension.Output(logger,"file=" + file, null, 3);
+			logger.Output("[MakeReadOnlyWriteable]", null, 3);
+			logger.Output("file=" + file, null, 3);
 			try
 			{
 				FileInfo fileInfo = new FileInfo(file);                
@@ -101,7 +101,7 @@ namespace PlatformCore
 			}
 			catch (Exception e)
 			{
-				ILoggerExtension.OutputWarning(logger,"MakeReadOnlyWriteable[Exception]:" + e.Message, null, 3);
+				logger.OutputWarning("MakeReadOnlyWriteable[Exception]:" + e.Message, null, 3);
 				return false;
 			}
 
@@ -114,8 +114,8 @@ namespace PlatformCore
 		/// </summary>
 		public static string KeyParamFile(string key)
 		{
-			ILoggerExtension.Output(logger,"KeyParamFile", null, 3);
-			ILoggerExtension.Output(logger,"key: " + key, null, 3);
+			logger.Output("KeyParamFile", null, 3);
+			logger.Output("key: " + key, null, 3);
 
 			//append .ipf if not appended
 			if(!key.EndsWith(".ipf", StringComparison.InvariantCultureIgnoreCase))
@@ -124,7 +124,7 @@ namespace PlatformCore
 			}
 
 			string filename = System.IO.Path.Combine(Session.GetSessionProperty("TEMPGUIDDIR"), key);
-			ILoggerExtension.Output(logger,"filename: " + filename, null, 3);
+			logger.Output("filename: " + filename, null, 3);
 			return filename;
 		}
 	}

@@ -97,7 +97,7 @@ namespace PlatformCore.UIScreens
  */ 
         public void InitDefaults()
         {
-            InfoLogging.ILoggerExtension.Output(logger, "ISQLServerDB2- InitDefaults");
+            logger.Output("ISQLServerDB2- InitDefaults");
 
             tbDatabaseName.Text = Session.GetSessionProperty("NEWDB_NAME2");
             lbDBServer.Text = Session.GetSessionProperty("SQL_SERVER2");
@@ -187,7 +187,7 @@ namespace PlatformCore.UIScreens
 
         public override bool Test()
         {
-            InfoLogging.ILoggerExtension.Output(logger, "[ISQLServerDB2]Test");
+            logger.Output("[ISQLServerDB2]Test");
 
             bool TestSuccessful = false;
 
@@ -268,7 +268,7 @@ namespace PlatformCore.UIScreens
 
         private void cbSelectedDatabase_SelectedIndexChanged(object sender, EventArgs e)
         {
-            InfoLogging.ILoggerExtension.Output(logger, "Selected Database Dropdown is being changed");
+            logger.Output("Selected Database Dropdown is being changed");
 
             // The combo index doubles as the index into ValidDatabaseNames. This holds only
             // because Load fills the list in the same order from a copy of that array.
@@ -282,12 +282,12 @@ namespace PlatformCore.UIScreens
             }
             catch (Exception ex)
             {
-                InfoLogging.ILoggerExtension.OutputError(logger, "[SelectedIndexChanged]exception: " + ex.Message.ToString());
+                logger.OutputError("[SelectedIndexChanged]exception: " + ex.Message.ToString());
             }
 
-            InfoLogging.ILoggerExtension.Output(logger,
+            logger.Output(
                ("SELECTED_DBNAME2: " + Session.GetSessionProperty("SELECTED_DBNAME2")));
-            InfoLogging.ILoggerExtension.Output(logger,
+            logger.Output(
                 ("SELECTED_DBVERSION2: " + Session.GetSessionProperty("SELECTED_DBVERSION2")));
 
         }
