@@ -29,7 +29,7 @@ namespace PlatformCore
 			}
 			catch(Exception ex)
 			{
-				logger.OutputWarning("Enable32bitAppsOnAppPool[exception]: " + ex.Message.ToString());
+				logger.OutputWarning("Enable32bitAppsOnAppPool[exception]: " + ex.Message);
 				// The warning is logged and the exception rethrown, so callers see failures to
 				// open or commit the entry.
 				throw;

@@ -58,7 +58,7 @@ namespace PlatformCore
 			{
 				// Any exception counts as "not found"; the method returns false and still logs
 				// success below.
-				logger.OutputWarning("DetectRegistrySetting[exception]: " + ex.Message.ToString());
+				logger.OutputWarning("DetectRegistrySetting[exception]: " + ex.Message);
 			}
 
 			logger.Output("[DetectRegistrySetting]success");
@@ -249,7 +249,7 @@ namespace PlatformCore
 			catch(Exception ex)
 			{
 				// Any exception makes the result false, even if every check had passed.
-				logger.OutputWarning("[DetectRequiredComponents]exception: " + ex.Message.ToString());
+				logger.OutputWarning("[DetectRequiredComponents]exception: " + ex.Message);
 			}
 
 			return false;

@@ -332,7 +332,7 @@ namespace PlatformCore
                     }
                     catch (Exception ex)
                     {
-                        logger.OutputError("Delete existing shortcut exception: " + ex.Message.ToString());
+                        logger.OutputError("Delete existing shortcut exception: " + ex.Message);
                     }
                 }
 

@@ -271,7 +271,7 @@ namespace PlatformCore.UIScreens
             }
             catch (Exception exc)
             {
-                logger.OutputError("[SelectedIndexChanged]exception: " + exc.Message.ToString());
+                logger.OutputError("[SelectedIndexChanged]exception: " + exc.Message);
             }
             logger.Output("SELECTED_DBNAME: " + Session.GetSessionProperty("SELECTED_DBNAME"));
             logger.Output("SELECTED_DBVERSION: " + Session.GetSessionProperty("SELECTED_DBVERSION"));

@@ -282,7 +282,7 @@ namespace PlatformCore.UIScreens
             }
             catch (Exception ex)
             {
-                logger.OutputError("[SelectedIndexChanged]exception: " + ex.Message.ToString());
+                logger.OutputError("[SelectedIndexChanged]exception: " + ex.Message);
             }
 
             logger.Output(
